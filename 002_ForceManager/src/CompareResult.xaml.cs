@@ -1,0 +1,38 @@
+using System.Windows;
+using System.Windows.Input;
+
+namespace ForceManager
+{
+    /// <summary>
+    /// Interaction logic for CompareResult.xaml
+    /// </summary>
+    public partial class CompareResult : Window
+    {
+        public CompareResult()
+        {
+            InitializeComponent();
+            // XAML bindings resolve against this window's own members.
+            this.DataContext = this;
+        }
+
+        private void Window_KeyUp(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.Escape)
+                Close();
+        }
+
+        /// <summary>
+        /// DragMove is only valid while the left button is down, hence the button check.
+        /// </summary>
+        private void Window_MouseDown(object sender, MouseButtonEventArgs e)
+        {
+            if (MouseButton.Left == e.ChangedButton)
+                this.DragMove();
+        }
+
+        private void bttnClose_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace ForceManager
+{
+    public partial class Message : Window
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace ForceManager {
+    /// <summary>
+    /// Interaction logic for Message.xaml
+    /// </summary>
+    public partial class Message : Window
+    {
+    }
+}
