@@ -40,7 +40,7 @@ namespace ForceManager
 
         override public string ToString()
         {
-            return string.Format("{0}    {1}    {2}    {3}", Index.ToString(), Timestamp.ToString("dd/MM/yy HH:mm:ss"), UserName, Record);
+            return string.Format("{0}    {1}    {2}    {3}", Index.ToString(), Timestamp.ToString("dd/MM/yy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture), UserName, Record);
         }
 
         public bool FromString(string strAppLogRecord)
@@ -67,8 +67,8 @@ namespace ForceManager
             i32TempIndex += i32SplittersLen;
 
             // The timestamp is read as a fixed-width 17-character slice right after the first
-            // separator.
-            if (!DateTime.TryParse(strAppLogRecord.Substring(i32TempIndex, strTimestampFormat.Length), out dtTimestamp))
+            // separator, in the invariant form ToString writes.
+            if (!DateTime.TryParseExact(strAppLogRecord.Substring(i32TempIndex, strTimestampFormat.Length), strTimestampFormat, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out dtTimestamp))
                 return false;
 
             Timestamp = dtTimestamp;

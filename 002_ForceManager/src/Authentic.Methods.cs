@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using System.Windows;
 
-using ForceManager.AccountForceManager;
-
 namespace ForceManager
 {
     public partial class Main
@@ -98,7 +96,7 @@ namespace ForceManager
         {
             public bool bl;
             public string str;
-            public AccountForceManager.CellMetadata cllmtdt;
+            public CellMetadata cllmtdt;
             public Main mnwndw;
 
             /* -------------------------------- */
@@ -174,7 +172,7 @@ namespace ForceManager
         {
             public int i32PgIndex;
             public int i32TblIndex;
-            public AccountForceManager.PageView pgvw;
+            public PageView pgvw;
             public Main mnwndw;
 
             /* -------------------------------- */

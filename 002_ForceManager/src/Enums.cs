@@ -31,6 +31,7 @@ namespace ForceManager
         IPAddress = 12,
         Flag = 13,
         Status = 14,
+        Null = 15,
     }
 
     public enum FilterType

@@ -492,7 +492,7 @@ namespace ForceManager
 			}
 			AccntInfView.Set(AccntForceManager.AccntInfo, (App.Current as App).SttngsForceManager);
 
-			AccntForceManagerDataView = DataView.Read(AccntForceManager.AccntInfo.strVersionLine);
+			AccntForceManagerDataView = ReadDataView(AccntForceManager.AccntInfo.strVersionLine);
 			if (null == AccntForceManagerDataView)
 			{
 				return;

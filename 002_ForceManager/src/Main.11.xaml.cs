@@ -9,7 +9,6 @@ using System.Windows.Threading;
 using System.Reflection;
 using ForceManagerAccount;
 using ForceParameter;
-using Xceed.Wpf.Toolkit;
 using Newtonsoft.Json;
 
 namespace ForceManager
@@ -129,10 +128,6 @@ namespace ForceManager
         /// </summary>
         public void RefreshDataView()
         {
-            int i32PgIndex = 0;
-            int i32TblIndex = 0;
-            PageView pgvw = null;
-
             // With no data view there is nothing to lay out, and the current screen is left as it
             // is.
             if (null == AccntForceManagerDataView)
@@ -140,29 +135,11 @@ namespace ForceManager
                 return;
             }
             
-            // Invoke is synchronous, so the tabs are fully rebuilt before this method returns,
-            // even when it is called off the UI thread.
-            Dispatcher.Invoke(DispatcherPriority.Normal, new ThreadStart(delegate()
-            {
-                Main dg = this;
-
-                // 画面初期化
-                dg.ClearDataView();
-
-                // ページ内容から画面を作成
-                for (i32PgIndex = 0; i32PgIndex < dg.AccntForceManagerDataView.PageViewList.Count; i32PgIndex++)
-                {
-                    pgvw = dg.AccntForceManagerDataView.PageViewList[i32PgIndex];
-                    // Each page adds two tab items in order: its label, then its scroll view
-                    // holding the grids.
-                    dg.tbConfig.Items.Add(pgvw.LabelPage);
-                    for (i32TblIndex = 0; i32TblIndex < pgvw.TableViewList.Count; i32TblIndex++)
-                    {
-                        pgvw.AddDataGrid(dg.InitTableView(pgvw.TableViewList[i32TblIndex]));
-                    }
-                    dg.tbConfig.Items.Add(pgvw.ScrlvwPage);
-                }
-            }));
+            // Invoke is synchronous, so the grids are redrawn before this method returns, even
+            // when it is called off the UI thread. The grids are bound to the view's rows, so a
+            // refresh shows the values just put there; the tabs and the account form stay as they
+            // are.
+            Dispatcher.Invoke(DispatcherPriority.Normal, new ThreadStart(new TableRefresher() { mnwndw = this }.Refresh));
         }
 
         /// <summary>
@@ -331,9 +308,9 @@ namespace ForceManager
                         if (0 != rwvw.CellMetadataList[i32Index].Identifier)
                         {
                             prminf = accnt.PrmInfLst.GetParamInfo(rwvw.CellMetadataList[i32Index].Identifier);
-                            // Only parameters whose attributes are State are refreshed in the
+                            // Only state parameters (no Config attribute) are refreshed in the
                             // status tables. Other status cells keep their current value.
-                            if ((null != prminf) && (ParameterAttributes.State == prminf.Attributes))
+                            if ((null != prminf) && (ForceParameter.ParameterAttributes.None == prminf.Attributes))
                             {
                                 // アカウントパラメータ情報から変換
                                 rwvw.CellValueList[i32Index] = AccountParamToCellValue(rwvw.CellMetadataList[i32Index], wCodePage, accnt);
@@ -459,9 +436,9 @@ namespace ForceManager
             // The current value is read first so ViewToParam can merge the cell into it. For a bit
             // cell, the other bits of the stored value are kept.
             str = accntprm.ToString(cllmtdt.Order, prminf, wCodePage, null);
-            if ((ForceParameter.ParameterType.Byte == prminf.Type) || (ForceParameter.ParameterType.Text == prminf.Type))
+            if ((ForceParameter.ParameterType.BitField == prminf.Type) || (ForceParameter.ParameterType.BitArray == prminf.Type) || (ForceParameter.ParameterType.Text == prminf.Type))
             {
-                // A blank byte or text value is replaced by a string of '0' characters, Length × 8
+                // A blank bit or text value is replaced by a string of '0' characters, Length × 8
                 // long. For example, Length 2 gives 16 zeros. This gives ViewToParam a full-width
                 // base to merge the cell into.
                 if (string.IsNullOrWhiteSpace(str))

@@ -8,7 +8,6 @@ using System.Windows.Threading;
 
 using Microsoft.Win32;
 using System.Windows.Controls.Primitives;
-using Xceed.Wpf.Toolkit;
 
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -132,7 +132,7 @@ namespace ForceManager
                 strGrdConnect = "grdConnectWaitConnect";
                 strGrdConnectField = "PhoneNumber";
                 strGrdConnectFieldValue = AccntInfView.RemotePhone;
-                bChannelType = (byte)ForceCom.ChannelType.Pstn;
+                bChannelType = (byte)ForceCom.ChannelType.MODEM;
                 strSettings = LocalSttngsView.ModemPortSettings;
                 strInit = (Application.Current as App).LocalSttngsForceManager.ModemInit;
                 if (string.IsNullOrEmpty(strSettings))
@@ -150,7 +150,7 @@ namespace ForceManager
                 strGrdConnect = "grdWaitConnect";
                 strGrdConnectField = "NetworkAnswerPort";
                 strGrdConnectFieldValue = ((0 != LocalSttngsView.NetworkAnswerPort) ? LocalSttngsView.NetworkAnswerPort.ToString("D") : string.Empty);
-                bChannelType = (byte)ForceCom.ChannelType.Network;
+                bChannelType = (byte)ForceCom.ChannelType.NET;
                 strSettings = string.Empty;
                 strInit = string.Empty;
                 #endregion
@@ -161,7 +161,7 @@ namespace ForceManager
                 strGrdConnect = "grdConnect";
                 strGrdConnectField = "CloudAddress";
                 strGrdConnectFieldValue = GeneralSttngsView.CloudAddress;
-                bChannelType = (byte)ForceCom.ChannelType.Cloud;
+                bChannelType = (byte)ForceCom.ChannelType.CLOUD;
                 strSettings = ((App.Current as App).SttngsForceManager.gdCloudIdentifier.ToString());
                 strInit = (AccntForceManager.AccntInfo.strPairIdentifier);
                 #endregion
@@ -172,7 +172,7 @@ namespace ForceManager
                 strGrdConnect = "grdConnect";
                 strGrdConnectField = "LocalPort";
                 strGrdConnectFieldValue = LocalSttngsView.LocalPortSettings;
-                bChannelType = (byte)ForceCom.ChannelType.Local;
+                bChannelType = (byte)ForceCom.ChannelType.COMM;
                 strSettings = string.Empty;
                 strInit = string.Empty;
                 break;
@@ -189,7 +189,7 @@ namespace ForceManager
                 #region // Display connect form
                 switch ((ForceCom.ChannelType)bChannelType)
                 {
-                case ForceCom.ChannelType.Pstn:
+                case ForceCom.ChannelType.MODEM:
                     // PSTN connect
                     if (blIsPstnWaitConnect)
                     {
@@ -201,7 +201,7 @@ namespace ForceManager
                         strOperationName = ((App.Current as App).FindStringResource("WaitConnect")) + " " + ((App.Current as App).FindStringResource("PSTN"));
                     }
                     break;
-                case ForceCom.ChannelType.Network:
+                case ForceCom.ChannelType.NET:
                     if (string.IsNullOrEmpty(strRemoteAddress))
                     {
                         strMessage = (Application.Current as App).FindStringResource("NetworkAnswerPortIsNotSet");
@@ -211,7 +211,7 @@ namespace ForceManager
                     }
                     strOperationName = ((App.Current as App).FindStringResource("WaitConnect")) + " " + ((App.Current as App).FindStringResource("Network"));
                     break;
-                case ForceCom.ChannelType.Cloud:
+                case ForceCom.ChannelType.CLOUD:
                     if (string.IsNullOrEmpty(strRemoteAddress))
                     {
                         strMessage = (Application.Current as App).FindStringResource("CloudAddressIsNotSet");
@@ -221,7 +221,7 @@ namespace ForceManager
                     }
                     strOperationName = ((App.Current as App).FindStringResource("Connect")) + " " + ((App.Current as App).FindStringResource("Cloud"));
                     break;
-                case ForceCom.ChannelType.Local:
+                case ForceCom.ChannelType.COMM:
                     if (string.IsNullOrEmpty(strRemoteAddress))
                     {
                         strMessage = (Application.Current as App).FindStringResource("LocalPortIsNotSet");
@@ -310,7 +310,7 @@ namespace ForceManager
                         tggleConnectionStatus.IsChecked = true;
                         // Firmware upgrade stays disabled for phone modem sessions and is enabled
                         // for every other channel type.
-                        bttnFirmwareUpgrade.IsEnabled = ((int)ForceCom.ChannelType.Pstn != bChannelType);
+                        bttnFirmwareUpgrade.IsEnabled = ((int)ForceCom.ChannelType.MODEM != bChannelType);
                     }));
                     AppLogRecord.Write(new AppLogRecord { Index =-1, Timestamp = DateTime.Now, UserName = (Application.Current as App).UserForceManager.strName, 
                         Record = ((App.Current as App).FindStringResource("SessionEstablished")) + ": " + athntinf.strSystemName + " - " + ForceParameter.VersionLine.ToDisplay(athntinf.strSystemVersion) });
@@ -393,7 +393,7 @@ namespace ForceManager
             string strPassword = string.Empty;
             string strError = string.Empty;
             string strTitle = string.Empty;
-            ForceCom.LastResult eError = ForceCom.LastResult.NotFound;
+            ForceCom.LastResult eError = ForceCom.LastResult.None;
             Button bttn = (Button)sender;
             #endregion
 
@@ -421,7 +421,7 @@ namespace ForceManager
                 Mouse.OverrideCursor = Cursors.Wait;
 
                 // Create cloud channel
-                ui32Chnnl = ForceCom.ForceComManager.CreateChannel((byte)ForceCom.ChannelType.Cloud, ((App.Current as App).SttngsForceManager.gdCloudIdentifier.ToString()), ("Code:" + strPassword));
+                ui32Chnnl = ForceCom.ForceComManager.CreateChannel((byte)ForceCom.ChannelType.CLOUD, ((App.Current as App).SttngsForceManager.gdCloudIdentifier.ToString()), ("Code:" + strPassword));
                 if (0 == ui32Chnnl)
                 {
                     Mouse.OverrideCursor = null;
@@ -441,7 +441,7 @@ namespace ForceManager
                 strTitle = (Application.Current as App).FindStringResource("CloudUnPairTitle");
 
                 // Create cloud channel
-                ui32Chnnl = ForceCom.ForceComManager.CreateChannel((byte)ForceCom.ChannelType.Cloud, ((App.Current as App).SttngsForceManager.gdCloudIdentifier.ToString()), AccntForceManager.AccntInfo.strPairIdentifier);
+                ui32Chnnl = ForceCom.ForceComManager.CreateChannel((byte)ForceCom.ChannelType.CLOUD, ((App.Current as App).SttngsForceManager.gdCloudIdentifier.ToString()), AccntForceManager.AccntInfo.strPairIdentifier);
                 if (0 == ui32Chnnl)
                 {
                     Mouse.OverrideCursor = null;
@@ -464,19 +464,19 @@ namespace ForceManager
             // released on the next line.
             ForceCom.ForceComManager.GetLastResult(ui32Chnnl, ref bStatus, ref strError, ref ui32Pin);
             ForceCom.ForceComManager.CloseChannel(ui32Chnnl);
-            // Status codes outside the LastResult enum are ignored silently, and a Cancel result
-            // never shows a message.
+            // Status codes outside the LastResult enum are ignored silently, and an aborted
+            // transaction never shows a message.
             if (Enum.IsDefined(typeof(ForceCom.LastResult), bStatus))
             {
                 eError = (ForceCom.LastResult)bStatus;
-                if (ForceCom.LastResult.Cancel != eError)
+                if (ForceCom.LastResult.TransactionAborted != eError)
                 {
                     if (string.IsNullOrWhiteSpace(strError))
                     {
-                        // Status values from Error through ExceededSupermanMaxSize all map to the
+                        // Status values from Error through ConnectionRequest all map to the
                         // single "Error" resource; any other status uses its enum name as the
                         // resource key.
-                        if ((ForceCom.LastResult.Error <= eError) && (ForceCom.LastResult.ExceededSupermanMaxSize >= eError)) { strError = "Error"; }
+                        if ((ForceCom.LastResult.Error <= eError) && (ForceCom.LastResult.ConnectionRequest >= eError)) { strError = "Error"; }
                         else { strError = eError.ToString(); }
                     }
                     Message.ShowMessage(this, strTitle, (Application.Current as App).FindStringResource(strError), MessageBoxButton.OK);
@@ -567,6 +567,8 @@ namespace ForceManager
             PageView pgvw = null;
             TableView tabVw = null;
             LogTableView logtabVw = null;
+            // A form of its own for the exported account, so the open account's form is left as it is.
+            AccountInfoView AccntInfView = new AccountInfoView();
             RowView rowVw = null;
             OfficeOpenXml.ExcelPackage excpkg = null;
             OfficeOpenXml.ExcelWorksheet excwrksht = null;
@@ -577,11 +579,10 @@ namespace ForceManager
             ForceParameter.VersionLine.CodePage(accnt.AccntInfo.strVersionLine);
 
             AccntInfView.Set(accnt.AccntInfo, ((App.Current as App).SttngsForceManager));
-            dtvw = DataView.Read(accnt.AccntInfo.strVersionLine); // Load data view for this version line
+            dtvw = ReadDataView(accnt.AccntInfo.strVersionLine); // Load data view for this version line
             if ((null == dtvw) || (false == DataToView(accnt, dtvw))) { return false; }
 
-            // The password and file name are checked only after the view is loaded, so
-            // AccntInfView already holds this account even when the export stops here.
+            // The password and file name are checked only after the view is loaded.
             if (0 == strPassword.Length)
             {
                 // Display message

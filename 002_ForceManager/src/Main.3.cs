@@ -7,16 +7,12 @@ using System.Windows.Controls;
 using System.Collections.Generic;
 using System.Security;
 
-using Xceed.Wpf.Toolkit;
 using OfficeOpenXml;
 
 namespace ForceManager
 {
     public partial class Main
     {
-        private const int
-            i32ExportImportEncryptBlockSize = 16;
-
         /// <summary>
         /// Builds the keypad table: 4 fixed columns plus 16 "Part" flag columns, for 20 columns in
         /// all, and 16 keypad rows with 20 cells each. tblvw's lists must be empty on entry,

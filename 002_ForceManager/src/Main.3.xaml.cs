@@ -12,7 +12,6 @@ using System.Collections.ObjectModel;
 using ForceParameter;
 using ForceManagerAccount;
 using Microsoft.Win32;
-using Xceed.Wpf.Toolkit;
 
 namespace ForceManager
 {

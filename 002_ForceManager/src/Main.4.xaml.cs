@@ -92,7 +92,7 @@ namespace ForceManager
 				goto VOID_2;
 			}
 
-			if ( (byte)ForceCom.ChannelType.TCP == bChannelType )
+			if ( (byte)ForceCom.ChannelType.MODEM == bChannelType )
 			{
 				ForceCom.ForceComManager.SetBufferSize( ui32Chnnl, (ushort)(250) );
 				ForceCom.ForceComManager.SetWaitTimeout( ui32Chnnl, MONITOR_PASSWORD, (ushort)(20) );
@@ -103,7 +103,7 @@ namespace ForceManager
 				ForceCom.ForceComManager.SetWaitTimeout( ui32Chnnl, MONITOR_PASSWORD, (ushort)(120) );
 			}
 
-			bl = ForceCom.ForceComManager.ConnectChannel( ui32Chnnl, strRemoteAddress, strPassword, bConnectMode, 0 );
+			bl = ForceCom.ForceComManager.ConnectChannel( ui32Chnnl, strRemoteAddress, strPassword, bConnectMode, 0, string.Empty, null );
 			if ( false == bl )
 			{
 				if ( blCancelOperation )
@@ -128,7 +128,7 @@ namespace ForceManager
 
 			pr = ForceParameter.AuthenticationInfo.GetRequest( AccntForceManager.PrmInfLst );
 
-			bl = ForceCom.ForceComManager.ReadChannel( ui32Chnnl, pr, (uint)(32), 0, ref ui32Ln, string.Empty );
+			bl = ForceCom.ForceComManager.ReadChannel( ui32Chnnl, pr, (uint)(32), 0, ref ui32Ln, string.Empty, null );
 			if ( false == bl )
 			{
 				if ( blCancelOperation )
@@ -153,18 +153,18 @@ namespace ForceManager
 			}
 
 			ntf = new ForceParameter.FirmwareVersion( ForceParameter.VersionLine.FirmwareVersion( athntinf.strSystemVersion ) );
-			if (( ForceCom.ChannelType.TCP == ForceCom.ForceComManager.GetChannelType( ui32Chnnl ) ) || ( 0 > ntf.CompareTo( "1.1.0" ) ))
+			if (( ForceCom.ChannelType.MODEM == ForceCom.ForceComManager.GetChannelType( ui32Chnnl ) ) || ( 0 > ntf.CompareTo( "1.1.0" ) ))
 			{
-				cmprsmd = ForceCom.CompressionMode.UPPER_TABLE;
+				cmprsmd = ForceCom.CompressionMode.LZ77;
 			}
 			else
 			{
-				cmprsmd = ForceCom.CompressionMode.NONE;
+				cmprsmd = ForceCom.CompressionMode.None;
 			}
 
 			pr = ForceParameter.ParameterRangeAccess.GetRequest( AccntForceManager.PrmInfLst );
 
-			bl = ForceCom.ForceComManager.ReadChannel( ui32Chnnl, pr, (uint)(8), 0, ref ui32Ln, string.Empty );
+			bl = ForceCom.ForceComManager.ReadChannel( ui32Chnnl, pr, (uint)(8), 0, ref ui32Ln, string.Empty, null );
 			if ( false == bl )
 			{
 				if ( blCancelOperation )
@@ -192,7 +192,7 @@ namespace ForceManager
 			{
 				pr = ForceParameter.ParameterBitAccess.GetRequest( AccntForceManager.PrmInfLst );
 
-				bl = ForceCom.ForceComManager.ReadChannel( ui32Chnnl, pr, (uint)(8), 0, ref ui32Ln, string.Empty );
+				bl = ForceCom.ForceComManager.ReadChannel( ui32Chnnl, pr, (uint)(8), 0, ref ui32Ln, string.Empty, null );
 				if ( false == bl )
 				{
 					if ( blCancelOperation )
@@ -358,12 +358,12 @@ VOID_2:
 			pr = new byte[65536];
 			pr1 = new byte[65536];
 
-			if ( ForceCom.ChannelType.TCP == ForceCom.ForceComManager.GetChannelType( ui32Chnnl ) )
+			if ( ForceCom.ChannelType.MODEM == ForceCom.ForceComManager.GetChannelType( ui32Chnnl ) )
 			{
 				ln = 4096;
 				bViewProgressStep = 6;
 			}
-			else if ( ForceCom.CompressionMode.UPPER_TABLE == cmprsmd )
+			else if ( ForceCom.CompressionMode.LZ77 == cmprsmd )
 			{
 				ln = 760;
 				bViewProgressStep = 1;
@@ -407,7 +407,7 @@ VOID_2:
 
 				ui32Ln1 = 0;
 
-				bl = ForceCom.ForceComManager.ReadChannel( ui32Chnnl, pr1, (uint)(pr2.Length), 0, ref ui32Ln1 );
+				bl = ForceCom.ForceComManager.ReadChannel( ui32Chnnl, pr1, (uint)(pr2.Length), 0, ref ui32Ln1, string.Empty, null );
 				if ( false == bl )
 				{
 					pr = null;
@@ -586,7 +586,7 @@ VOID_2:
                         ind3 = dtgrd.SelectedCells[ind1].Column.DisplayIndex;
 
                         //skips header and undefined identifier cells
-                        if ((null != rw.CellMetadataList[ind3]) && (ForceParameter.ParameterType.Undefined != rw.CellMetadataList[ind3].Type) && (0 != rw.CellMetadataList[ind3].Identifier))
+                        if ((null != rw.CellMetadataList[ind3]) && (CellViewType.Empty != rw.CellMetadataList[ind3].Type) && (0 != rw.CellMetadataList[ind3].Identifier))
                         {
                             if ((o + (8)) > (pr.Length))
                             {
@@ -618,7 +618,7 @@ VOID_2:
                             rw = (RowView)(dtgrd.SelectedCells[ind1].Item);
 
                             //skips header and undefined identifier cells
-                            if ((null != rw.CellMetadataList[ind3]) && (ForceParameter.ParameterType.Undefined != rw.CellMetadataList[ind3].Type) && (0 != rw.CellMetadataList[ind3].Identifier))
+                            if ((null != rw.CellMetadataList[ind3]) && (CellViewType.Empty != rw.CellMetadataList[ind3].Type) && (0 != rw.CellMetadataList[ind3].Identifier))
                             {
                                 if ((o + (8)) > (pr.Length))
                                 {
@@ -664,7 +664,7 @@ VOID_2:
 				Buffer.BlockCopy( pr, ind, pr2, 0, ln );
                 ind += ln;
 
-				bl = ForceCom.ForceComManager.ReadChannel( ui32Chnnl, pr2, (uint)(ln), 0, ref ui32Ln );
+				bl = ForceCom.ForceComManager.ReadChannel( ui32Chnnl, pr2, (uint)(ln), 0, ref ui32Ln, string.Empty, null );
 				if ( false == bl )
 				{
 					pr = null;
@@ -749,7 +749,7 @@ VOID_2:
 					rw = tblVw.RowViewList[i];
 					for ( ind = 0 ; ind < rw.CellMetadataList.Count ; ind++ )
 					{
-						if ((rw.CellMetadataList[ind] != null) && (ForceParameter.ParameterType.Undefined != rw.CellMetadataList[ind].Type) && (0 != rw.CellMetadataList[ind].Identifier) && (!lstidstatus.Contains(rw.CellMetadataList[ind].Identifier)))
+						if ((rw.CellMetadataList[ind] != null) && (CellViewType.Empty != rw.CellMetadataList[ind].Type) && (0 != rw.CellMetadataList[ind].Identifier) && (!lstidstatus.Contains(rw.CellMetadataList[ind].Identifier)))
 						{
 							lstidstatus.Add( rw.CellMetadataList[ind].Identifier );
 						}
@@ -868,7 +868,7 @@ VOID_2:
 					pr[6] = (byte)( 0 );
 					pr[7] = (byte)( 0 );
 
-					bl = ForceCom.ForceComManager.WriteChannel( ui32Chnnl, pr, (uint)(8), (byte)(3), (byte)((int)(cmprsmd)), ref ui32Ln );
+					bl = ForceCom.ForceComManager.WriteChannel( ui32Chnnl, pr, (uint)(8), (byte)(3), (byte)((int)(cmprsmd)), ref ui32Ln, string.Empty, null );
 					if ( false == bl )
 					{
 						pr = null;
@@ -916,7 +916,7 @@ VOID_2:
 				pr[6] = (byte)( prmnf.Order );
 				pr[7] = (byte)( 0 );
 
-				bl = ForceCom.ForceComManager.ReadChannel( ui32Chnnl, pr, (uint)(8), 0, ref ui32Ln );
+				bl = ForceCom.ForceComManager.ReadChannel( ui32Chnnl, pr, (uint)(8), 0, ref ui32Ln, string.Empty, null );
 				if ( false == bl )
 				{
 					pr = null;
@@ -996,9 +996,9 @@ VOID_2:
 							goto VOID_2;
 						}
 
-						if ( ForceParameter.ParameterType.Bitwise != prmnf.Type )
+						if (( ForceParameter.ParameterType.BitField != prmnf.Type ) && ( ForceParameter.ParameterType.BitArray != prmnf.Type ))
 						{
-							str = ForceParameter.Parameter.DataToString( pr, o, prmnf.Length, prmnf.Type, wCodePage );
+							str = ForceParameter.Parameter.DataToString( pr, o, prmnf.Length, prmnf.Type, wCodePage, null );
 							Dispatcher.Invoke( DispatcherPriority.Normal, new ThreadStart( () => { SetCellsNewValue( str, metadata ); } ) );
 						}
 						else
@@ -1049,7 +1049,7 @@ VOID_2:
 
 					if (ui32Chnnl != 0)
 					{
-						bl = ForceCom.ForceComManager.WriteChannel(ui32Chnnl, pr, (uint)(8), (byte)(3), (byte)((int)(cmprsmd)), ref ui32Ln);
+						bl = ForceCom.ForceComManager.WriteChannel(ui32Chnnl, pr, (uint)(8), (byte)(3), (byte)((int)(cmprsmd)), ref ui32Ln, string.Empty, null);
 						if (false == bl)
 						{
 							pr = null;
@@ -1138,7 +1138,7 @@ VOID_2:
 
 			pr = new byte[65536];
 
-			if ( ForceCom.ChannelType.TCP == ForceCom.ForceComManager.GetChannelType( ui32Chnnl ) )
+			if ( ForceCom.ChannelType.MODEM == ForceCom.ForceComManager.GetChannelType( ui32Chnnl ) )
 			{
 				inc = 64;
 			}
@@ -1172,7 +1172,7 @@ VOID_2:
 				ln = (ushort)( n + inc );
                 pr[6] = (byte)(250 > ln ? (ln - 1) : 250);
 				pr[7] = (byte)( 0 );
-                bl = ForceCom.ForceComManager.ReadChannel(ui32Chnnl, pr, (uint)(8), 0, ref ui32Ln);
+                bl = ForceCom.ForceComManager.ReadChannel(ui32Chnnl, pr, (uint)(8), 0, ref ui32Ln, string.Empty, null);
 				if ( false == bl )
 				{
 					pr = null;

@@ -65,7 +65,7 @@ namespace ForceManager {
             // Parameter numbers do not follow row order. Burglary is 202, while AntiMask, seven
             // rows down, is 203. Row position sets only the display order, and the identifier
             // links the cell to its parameter.
-            cell.Identifier = ((uint)(202));
+            cell.Identifier = ((ushort)(202));
             // Order 1 marks the single slot of this parameter. Only the control code table uses
             // higher Order values.
             cell.Order = 1;
@@ -84,7 +84,7 @@ namespace ForceManager {
             cell = row.CellMetadataList[cellIndex];
             cell.Type = CellViewType.DecNumber;
             cell.IsReadOnly = false;
-            cell.Identifier = ((uint)(210));
+            cell.Identifier = ((ushort)(210));
             cell.Order = 1;
             cell.DefaultValue = "240";
             rowIndex = (rowIndex + 1);
@@ -99,7 +99,7 @@ namespace ForceManager {
             cell = row.CellMetadataList[cellIndex];
             cell.Type = CellViewType.DecNumber;
             cell.IsReadOnly = false;
-            cell.Identifier = ((uint)(211));
+            cell.Identifier = ((ushort)(211));
             cell.Order = 1;
             cell.DefaultValue = "240";
             rowIndex = (rowIndex + 1);
@@ -114,7 +114,7 @@ namespace ForceManager {
             cell = row.CellMetadataList[cellIndex];
             cell.Type = CellViewType.DecNumber;
             cell.IsReadOnly = false;
-            cell.Identifier = ((uint)(209));
+            cell.Identifier = ((ushort)(209));
             cell.Order = 1;
             cell.DefaultValue = "240";
             rowIndex = (rowIndex + 1);
@@ -129,7 +129,7 @@ namespace ForceManager {
             cell = row.CellMetadataList[cellIndex];
             cell.Type = CellViewType.DecNumber;
             cell.IsReadOnly = false;
-            cell.Identifier = ((uint)(213));
+            cell.Identifier = ((ushort)(213));
             cell.Order = 1;
             cell.DefaultValue = "240";
             rowIndex = (rowIndex + 1);
@@ -144,7 +144,7 @@ namespace ForceManager {
             cell = row.CellMetadataList[cellIndex];
             cell.Type = CellViewType.DecNumber;
             cell.IsReadOnly = false;
-            cell.Identifier = ((uint)(212));
+            cell.Identifier = ((ushort)(212));
             cell.Order = 1;
             cell.DefaultValue = "240";
             rowIndex = (rowIndex + 1);
@@ -159,7 +159,7 @@ namespace ForceManager {
             cell = row.CellMetadataList[cellIndex];
             cell.Type = CellViewType.DecNumber;
             cell.IsReadOnly = false;
-            cell.Identifier = ((uint)(203));
+            cell.Identifier = ((ushort)(203));
             cell.Order = 1;
             cell.DefaultValue = "240";
             rowIndex = (rowIndex + 1);
@@ -174,7 +174,7 @@ namespace ForceManager {
             cell = row.CellMetadataList[cellIndex];
             cell.Type = CellViewType.DecNumber;
             cell.IsReadOnly = false;
-            cell.Identifier = ((uint)(218));
+            cell.Identifier = ((ushort)(218));
             cell.Order = 1;
             cell.DefaultValue = "240";
             rowIndex = (rowIndex + 1);
@@ -191,7 +191,7 @@ namespace ForceManager {
             cell = row.CellMetadataList[cellIndex];
             cell.Type = CellViewType.DecNumber;
             cell.IsReadOnly = false;
-            cell.Identifier = ((uint)(204));
+            cell.Identifier = ((ushort)(204));
             cell.Order = 1;
             cell.DefaultValue = "240";
             rowIndex = (rowIndex + 1);
@@ -206,7 +206,7 @@ namespace ForceManager {
             cell = row.CellMetadataList[cellIndex];
             cell.Type = CellViewType.DecNumber;
             cell.IsReadOnly = false;
-            cell.Identifier = ((uint)(205));
+            cell.Identifier = ((ushort)(205));
             cell.Order = 1;
             cell.DefaultValue = "240";
             rowIndex = (rowIndex + 1);
@@ -221,7 +221,7 @@ namespace ForceManager {
             cell = row.CellMetadataList[cellIndex];
             cell.Type = CellViewType.DecNumber;
             cell.IsReadOnly = false;
-            cell.Identifier = ((uint)(206));
+            cell.Identifier = ((ushort)(206));
             cell.Order = 1;
             cell.DefaultValue = "240";
             rowIndex = (rowIndex + 1);
@@ -236,7 +236,7 @@ namespace ForceManager {
             cell = row.CellMetadataList[cellIndex];
             cell.Type = CellViewType.DecNumber;
             cell.IsReadOnly = false;
-            cell.Identifier = ((uint)(207));
+            cell.Identifier = ((ushort)(207));
             cell.Order = 1;
             cell.DefaultValue = "240";
             rowIndex = (rowIndex + 1);
@@ -251,7 +251,7 @@ namespace ForceManager {
             cell = row.CellMetadataList[cellIndex];
             cell.Type = CellViewType.DecNumber;
             cell.IsReadOnly = false;
-            cell.Identifier = ((uint)(208));
+            cell.Identifier = ((ushort)(208));
             cell.Order = 1;
             cell.DefaultValue = "240";
         }
@@ -290,7 +290,7 @@ namespace ForceManager {
             cell = row.CellMetadataList[cellIndex];
             cell.Type = CellViewType.DecNumber;
             cell.IsReadOnly = false;
-            cell.Identifier = ((uint)(222));
+            cell.Identifier = ((ushort)(222));
             cell.Order = 1;
             // This default is four digits, unlike the alarm table. The field that holds it must
             // accept that width.
@@ -307,7 +307,7 @@ namespace ForceManager {
             cell = row.CellMetadataList[cellIndex];
             cell.Type = CellViewType.DecNumber;
             cell.IsReadOnly = false;
-            cell.Identifier = ((uint)(223));
+            cell.Identifier = ((ushort)(223));
             cell.Order = 1;
             cell.DefaultValue = "9999";
             rowIndex = (rowIndex + 1);
@@ -322,7 +322,7 @@ namespace ForceManager {
             cell = row.CellMetadataList[cellIndex];
             cell.Type = CellViewType.DecNumber;
             cell.IsReadOnly = false;
-            cell.Identifier = ((uint)(224));
+            cell.Identifier = ((ushort)(224));
             cell.Order = 1;
             cell.DefaultValue = "9999";
             rowIndex = (rowIndex + 1);
@@ -337,7 +337,7 @@ namespace ForceManager {
             cell = row.CellMetadataList[cellIndex];
             cell.Type = CellViewType.DecNumber;
             cell.IsReadOnly = false;
-            cell.Identifier = ((uint)(225));
+            cell.Identifier = ((ushort)(225));
             cell.Order = 1;
             cell.DefaultValue = "9999";
             rowIndex = (rowIndex + 1);
@@ -352,7 +352,7 @@ namespace ForceManager {
             cell = row.CellMetadataList[cellIndex];
             cell.Type = CellViewType.DecNumber;
             cell.IsReadOnly = false;
-            cell.Identifier = ((uint)(226));
+            cell.Identifier = ((ushort)(226));
             cell.Order = 1;
             cell.DefaultValue = "9999";
             rowIndex = (rowIndex + 1);
@@ -367,7 +367,7 @@ namespace ForceManager {
             cell = row.CellMetadataList[cellIndex];
             cell.Type = CellViewType.DecNumber;
             cell.IsReadOnly = false;
-            cell.Identifier = ((uint)(227));
+            cell.Identifier = ((ushort)(227));
             cell.Order = 1;
             cell.DefaultValue = "9999";
             rowIndex = (rowIndex + 1);
@@ -384,7 +384,7 @@ namespace ForceManager {
             cell.IsReadOnly = false;
             // ExtSirenSec and IntSirenSec use 200 and 201, which are lower than the fault rows
             // above them. The identifier, not the row position, ties each cell to its parameter.
-            cell.Identifier = ((uint)(200));
+            cell.Identifier = ((ushort)(200));
             cell.Order = 1;
             cell.DefaultValue = "240";
             rowIndex = (rowIndex + 1);
@@ -399,7 +399,7 @@ namespace ForceManager {
             cell = row.CellMetadataList[cellIndex];
             cell.Type = CellViewType.DecNumber;
             cell.IsReadOnly = false;
-            cell.Identifier = ((uint)(201));
+            cell.Identifier = ((ushort)(201));
             cell.Order = 1;
             cell.DefaultValue = "240";
             rowIndex = (rowIndex + 1);
@@ -414,7 +414,7 @@ namespace ForceManager {
             cell = row.CellMetadataList[cellIndex];
             cell.Type = CellViewType.DecNumber;
             cell.IsReadOnly = false;
-            cell.Identifier = ((uint)(214));
+            cell.Identifier = ((ushort)(214));
             cell.Order = 1;
             // From here on each row has its own default: 30, 9999, 60, 3, 5, 15 and 5. A copied
             // row block needs its default checked as well as its identifier.
@@ -431,7 +431,7 @@ namespace ForceManager {
             cell = row.CellMetadataList[cellIndex];
             cell.Type = CellViewType.DecNumber;
             cell.IsReadOnly = false;
-            cell.Identifier = ((uint)(216));
+            cell.Identifier = ((ushort)(216));
             cell.Order = 1;
             cell.DefaultValue = "9999";
             rowIndex = (rowIndex + 1);
@@ -446,7 +446,7 @@ namespace ForceManager {
             cell = row.CellMetadataList[cellIndex];
             cell.Type = CellViewType.DecNumber;
             cell.IsReadOnly = false;
-            cell.Identifier = ((uint)(217));
+            cell.Identifier = ((ushort)(217));
             cell.Order = 1;
             cell.DefaultValue = "60";
             rowIndex = (rowIndex + 1);
@@ -461,7 +461,7 @@ namespace ForceManager {
             cell = row.CellMetadataList[cellIndex];
             cell.Type = CellViewType.DecNumber;
             cell.IsReadOnly = false;
-            cell.Identifier = ((uint)(219));
+            cell.Identifier = ((ushort)(219));
             cell.Order = 1;
             cell.DefaultValue = "3";
             rowIndex = (rowIndex + 1);
@@ -478,7 +478,7 @@ namespace ForceManager {
             cell.IsReadOnly = false;
             // 228 follows 227 in number but sits several rows below it. This row's default is "5",
             // not the "9999" of the fault rows.
-            cell.Identifier = ((uint)(228));
+            cell.Identifier = ((ushort)(228));
             cell.Order = 1;
             cell.DefaultValue = "5";
             rowIndex = (rowIndex + 1);
@@ -493,7 +493,7 @@ namespace ForceManager {
             cell = row.CellMetadataList[cellIndex];
             cell.Type = CellViewType.DecNumber;
             cell.IsReadOnly = false;
-            cell.Identifier = ((uint)(231));
+            cell.Identifier = ((ushort)(231));
             cell.Order = 1;
             cell.DefaultValue = "15";
             rowIndex = (rowIndex + 1);
@@ -508,7 +508,7 @@ namespace ForceManager {
             cell = row.CellMetadataList[cellIndex];
             cell.Type = CellViewType.DecNumber;
             cell.IsReadOnly = false;
-            cell.Identifier = ((uint)(232));
+            cell.Identifier = ((ushort)(232));
             cell.Order = 1;
             cell.DefaultValue = "5";
         }
@@ -548,7 +548,7 @@ namespace ForceManager {
             cell = row.CellMetadataList[cellIndex];
             cell.Type = CellViewType.DecNumber;
             cell.IsReadOnly = false;
-            cell.Identifier = ((uint)(181));
+            cell.Identifier = ((ushort)(181));
             cell.Order = 1;
             cell.DefaultValue = "20";
             rowIndex = (rowIndex + 1);
@@ -563,7 +563,7 @@ namespace ForceManager {
             cell = row.CellMetadataList[cellIndex];
             cell.Type = CellViewType.DecNumber;
             cell.IsReadOnly = false;
-            cell.Identifier = ((uint)(182));
+            cell.Identifier = ((ushort)(182));
             cell.Order = 1;
             cell.DefaultValue = "60";
             rowIndex = (rowIndex + 1);
@@ -578,7 +578,7 @@ namespace ForceManager {
             cell = row.CellMetadataList[cellIndex];
             cell.Type = CellViewType.DecNumber;
             cell.IsReadOnly = false;
-            cell.Identifier = ((uint)(180));
+            cell.Identifier = ((ushort)(180));
             cell.Order = 1;
             cell.DefaultValue = "60";
             rowIndex = (rowIndex + 1);
@@ -593,7 +593,7 @@ namespace ForceManager {
             cell = row.CellMetadataList[cellIndex];
             cell.Type = CellViewType.DecNumber;
             cell.IsReadOnly = false;
-            cell.Identifier = ((uint)(184));
+            cell.Identifier = ((ushort)(184));
             cell.Order = 1;
             cell.DefaultValue = "30";
             rowIndex = (rowIndex + 1);
@@ -608,7 +608,7 @@ namespace ForceManager {
             cell = row.CellMetadataList[cellIndex];
             cell.Type = CellViewType.DecNumber;
             cell.IsReadOnly = false;
-            cell.Identifier = ((uint)(185));
+            cell.Identifier = ((ushort)(185));
             cell.Order = 1;
             cell.DefaultValue = "30";
             rowIndex = (rowIndex + 1);
@@ -625,7 +625,7 @@ namespace ForceManager {
             cell = row.CellMetadataList[cellIndex];
             cell.Type = CellViewType.DecNumber;
             cell.IsReadOnly = false;
-            cell.Identifier = ((uint)(183));
+            cell.Identifier = ((ushort)(183));
             cell.Order = 1;
             cell.DefaultValue = "3";
             rowIndex = (rowIndex + 1);
@@ -640,7 +640,7 @@ namespace ForceManager {
             cell = row.CellMetadataList[cellIndex];
             cell.Type = CellViewType.DecNumber;
             cell.IsReadOnly = false;
-            cell.Identifier = ((uint)(186));
+            cell.Identifier = ((ushort)(186));
             cell.Order = 1;
             // BypassLimit is the only value cell on the page that defaults to "0".
             cell.DefaultValue = "0";
@@ -656,7 +656,7 @@ namespace ForceManager {
             cell = row.CellMetadataList[cellIndex];
             cell.Type = CellViewType.DecNumber;
             cell.IsReadOnly = false;
-            cell.Identifier = ((uint)(187));
+            cell.Identifier = ((ushort)(187));
             cell.Order = 1;
             cell.DefaultValue = "24";
             rowIndex = (rowIndex + 1);
@@ -671,7 +671,7 @@ namespace ForceManager {
             cell = row.CellMetadataList[cellIndex];
             cell.Type = CellViewType.DecNumber;
             cell.IsReadOnly = false;
-            cell.Identifier = ((uint)(188));
+            cell.Identifier = ((ushort)(188));
             cell.Order = 1;
             cell.DefaultValue = "7";
             rowIndex = (rowIndex + 1);
@@ -688,7 +688,7 @@ namespace ForceManager {
             cell.IsReadOnly = false;
             // The identifier here is the highest in the table, even though this row sits between
             // 188 and 189.
-            cell.Identifier = ((uint)(193));
+            cell.Identifier = ((ushort)(193));
             cell.Order = 1;
             cell.DefaultValue = "24";
             rowIndex = (rowIndex + 1);
@@ -703,7 +703,7 @@ namespace ForceManager {
             cell = row.CellMetadataList[cellIndex];
             cell.Type = CellViewType.DecNumber;
             cell.IsReadOnly = false;
-            cell.Identifier = ((uint)(189));
+            cell.Identifier = ((ushort)(189));
             cell.Order = 1;
             cell.DefaultValue = "180";
             rowIndex = (rowIndex + 1);
@@ -718,7 +718,7 @@ namespace ForceManager {
             cell = row.CellMetadataList[cellIndex];
             cell.Type = CellViewType.DecNumber;
             cell.IsReadOnly = false;
-            cell.Identifier = ((uint)(191));
+            cell.Identifier = ((ushort)(191));
             cell.Order = 1;
             cell.DefaultValue = "300";
             rowIndex = (rowIndex + 1);
@@ -733,7 +733,7 @@ namespace ForceManager {
             cell = row.CellMetadataList[cellIndex];
             cell.Type = CellViewType.DecNumber;
             cell.IsReadOnly = false;
-            cell.Identifier = ((uint)(192));
+            cell.Identifier = ((ushort)(192));
             cell.Order = 1;
             // This is the last row of the table. A row added after it needs rowIndex advanced
             // first, or it will re-fetch this row.
@@ -789,7 +789,7 @@ namespace ForceManager {
                 cell.IsReadOnly = false;
                 // Every other value cell on this page has its own identifier with Order 1. 230 is
                 // the only identifier repeated, and only Order tells its rows apart.
-                cell.Identifier = ((uint)(230));
+                cell.Identifier = ((ushort)(230));
                 cell.Order = ((byte)(index));
                 // All eight slots share the same default, "5".
                 cell.DefaultValue = "5";

@@ -5,7 +5,6 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
 
-using Xceed.Wpf.Toolkit;
 
 using ForceCom;
 using OfficeOpenXml;

@@ -6,7 +6,6 @@ namespace ForceManager
     using ForceCom;
     using Microsoft.Win32;
     using System.Security.Cryptography;
-    using Xceed.Wpf.Toolkit;
     using OfficeOpenXml;
     using ForceManagerAccount;
     using Newtonsoft.Json;

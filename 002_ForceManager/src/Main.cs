@@ -17,7 +17,6 @@ using System.Windows.Threading;
 using System.Xml.Linq;
 using ForceManagerAccount;
 using ForceParameter;
-using ForceManagerHTTP;
 using String = System.String;
 
 namespace ForceManager
@@ -357,7 +356,7 @@ namespace ForceManager
                         { blSuccessfullyCompleted = ExportToACCTRNSFR(this.AccntForceManager, strTo, strFileName); }
                         break;
                     case AccountTransferFileType.ForceManagerMobile:
-                        { blSuccessfullyCompleted = ExportToPCF(this.AccntForceManager, strTo, strFileName); }
+                        { strFileName = Path.ChangeExtension(strFileName, ".pcf"); blSuccessfullyCompleted = ExportToPCF(this.AccntForceManager, strTo, strFileName); }
                         break;
                     default :
                         { blSuccessfullyCompleted = false; break; }
@@ -407,7 +406,7 @@ namespace ForceManager
                         { blSuccessfullyCompleted = ExportToACCTRNSFR(AccntSelected, strTo, strFileName); }
                         break;
                     case AccountTransferFileType.ForceManagerMobile:
-                        { blSuccessfullyCompleted = ExportToPCF(AccntSelected, strTo, strFileName); }
+                        { strFileName = Path.ChangeExtension(strFileName, ".pcf"); blSuccessfullyCompleted = ExportToPCF(AccntSelected, strTo, strFileName); }
                         break;
                     default :
                         { blSuccessfullyCompleted = false; break; }

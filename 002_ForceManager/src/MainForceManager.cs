@@ -122,11 +122,11 @@ namespace ForceManager {
                 });
                 for (x = 0; x < accnt.ParamList.Count; x++) {
                     paramInfo = accnt.PrmInfLst.GetParamInfo(accnt.ParamList[x].Identifier);
-                    if (paramInfo != null && paramInfo.Attributes.HasFlag(ForceParameter.ParameterAttributes.ShowInRpt)) {
+                    if (paramInfo != null && paramInfo.Attributes.HasFlag(ForceParameter.ParameterAttributes.Config)) {
                         for (y = 1; y <= paramInfo.Order; y++) {
                             // some parameters must have unused fields with initialized data
                             str = accnt.ParamList[x].ToString(y, paramInfo, u16Page, null);
-                            if (ForceParameter.ParameterType.SchdBits == paramInfo.Type || ForceParameter.ParameterType.StatBits == paramInfo.Type) {
+                            if (ForceParameter.ParameterType.BitField == paramInfo.Type || ForceParameter.ParameterType.BitArray == paramInfo.Type) {
                                 if (string.IsNullOrWhiteSpace(str)) {
                                     str = new string('0', paramInfo.Length * 8);
                                 }
@@ -169,6 +169,7 @@ namespace ForceManager {
         /// <param name="strFileName">File to import from</param>
         /// <returns>true or false if import fails</returns>
         private bool ImportFromACCTRNSFR(string strPassword, string strFileName) {
+            int i32Length = 0;
             byte[] bBuffer = null;
             ForceManagerAccount.Account accnt = null;
             System.Xml.Serialization.XmlSerializer xmlSerializer = null;
@@ -201,9 +202,12 @@ namespace ForceManager {
                 Message.ShowMessage(this, (Application.Current as App).FindStringResource("Import"), (Application.Current as App).FindStringResource("InvalidFile"), MessageBoxButton.OK);
                 return false;
             }
+            // The export pads the XML with zero bytes up to the cipher block; they are not XML.
+            i32Length = bBuffer.Length;
+            while ((0 < i32Length) && (0 == bBuffer[i32Length - 1])) { i32Length--; }
             try {
                 xmlSerializer = new System.Xml.Serialization.XmlSerializer(typeof(ForceManagerAccount.Account));
-                using (ms = new MemoryStream(bBuffer)) {
+                using (ms = new MemoryStream(bBuffer, 0, i32Length)) {
                     accnt = (ForceManagerAccount.Account)xmlSerializer.Deserialize(ms);
                 }
             } catch {
@@ -348,7 +352,7 @@ namespace ForceManager {
                     if (pcfObject.Parameters[x].i != 0 && pcfObject.Parameters[x].o != 0 && pcfObject.Parameters[x].v != null) {
                         paramInfo = accnt.PrmInfLst.GetParamInfo(pcfObject.Parameters[x].i);
                         accntParam = accnt.GetAccountParameter(pcfObject.Parameters[x].i);
-                        if (paramInfo != null && accntParam != null && paramInfo.Attributes.HasFlag(ForceParameter.ParameterAttributes.ShowInRpt)) {
+                        if (paramInfo != null && accntParam != null && paramInfo.Attributes.HasFlag(ForceParameter.ParameterAttributes.Config)) {
                             accntParam.FromString(pcfObject.Parameters[x].v, pcfObject.Parameters[x].o, paramInfo, u16Page, null);
                             accnt.SetAccountParameter(accntParam);
                         }

@@ -3,7 +3,6 @@ namespace ForceManager
     using Newtonsoft.Json;
     using System;
     using System.Windows;
-    using SILabsDeviceConfLib;
     public partial class Main : Window
     {
         /// <summary>

@@ -9,6 +9,18 @@ namespace ForceManager {
     /// </summary>
     public partial class ReadWriteOptions : Window {
 
+        /// <summary>
+        /// The indices Window_Deactivated reports: the read list's order. A write reports
+        /// Configuration or Selected.
+        /// </summary>
+        public enum Read {
+            All = 0,
+            Configuration = 1,
+            Status = 2,
+            Log = 3,
+            Selected = 4,
+        }
+
         private bool IsRead = true;
 
         public ReadWriteOptions() {

@@ -296,11 +296,11 @@ namespace ForceManagerAccount
             byte[]             bArr = null, key0a = null, key0b = null;
             AccountInfo        ai = null;
 
-            // The index must be in 0..9999. The file must be at least 24727 + (index + 1) * 294912
-            // bytes long; for index 0 that is 319639 bytes.
+            // The index must be in 0..9999. The file must be at least 24727 + (index + 1) * 501504
+            // bytes long; for index 0 that is 526231 bytes.
             if (0 > i32AccntIndex || 9999 < i32AccntIndex  || 
                 null == usr       || null == fstrm         ||
-                fstrm.Length < 24727 + (i32AccntIndex + 1) * 294912)
+                fstrm.Length < 24727 + (i32AccntIndex + 1) * 501504)
             {
                 throw new ArgumentOutOfRangeException();
             }

@@ -131,7 +131,7 @@ namespace ForceManagerAccount
                 strMachineName = Environment.MachineName,
                 strBIOSSerialNumber = Computer.GetBIOSSerialNumber(),
                 strProcessorId = Computer.GetProcessorId(),
-                strVolumeSerialNumber = Computer.GetVolumeSerialNumber(Path.GetPathRoot(Assembly.GetExecutingAssembly().Location).Substring(0, 2)),
+                strVolumeSerialNumber = Computer.GetVolumeSerialNumber(Path.GetPathRoot(Assembly.GetExecutingAssembly().Location).TrimEnd(Path.DirectorySeparatorChar)),
                 strMACAddress = Computer.GetMACAddress()
             };
         }

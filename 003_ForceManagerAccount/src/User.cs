@@ -294,7 +294,7 @@ namespace ForceManagerAccount
                         fstrm.Write(bArr2, (int)ByteOffset.Zero, bArr2.Length);
                         AccountFileHeader.WriteMD5(fstrm);
 
-                        break;
+                        continue;
                     }
 
                     fstrm.Read(bArr1, (int)ByteOffset.Zero, bArr1.Length);
@@ -584,9 +584,11 @@ namespace ForceManagerAccount
                     usrTemp.strPassword = strTemp;
                     usrTemp.dwPermissions = (uint)UserPermissions.Admin;
 
+                    AccountFileHeader.WriteMD5(fstrm); // the accounts are read through the header check
+
                     i = Account.GetAccountNumber(fstrm); // account file number
 
-                    for (j = 0; j <= i; j++)
+                    for (j = 0; j < i; j++)
                     {
                         act = Account.Read(j, usrTemp, fstrm); // read with the old password
 
@@ -630,6 +632,11 @@ namespace ForceManagerAccount
         NotExist = -1,
         MinValue = 0,
         MaxValue = 49
+    }
+
+    enum ByteOffset
+    {
+        Zero = 0
     }
 
     enum DataSize

@@ -24,7 +24,7 @@ namespace ForceCom
 			try
 			{
 				// AUTOCONFIG 을 위한 기본 값 설정
-				this.PrmInfLst = ForceParameter.ParamInfoList.Read(ForceComManager.strAppDirectory + "\\" + "ForceParam.xml");
+				this.PrmInfLst = ForceParameter.ParamInfoList.Read(System.IO.Path.Combine(ForceComManager.strAppDirectory, "ForceParam.xml"));
 
 				// AUTOCONFIG 인터페이스 초기화 및 FORCECOM External Port 초기화
 
@@ -138,7 +138,7 @@ namespace ForceCom
 		public bool SetAutoConfig(byte[] bKey, AUTOCONFIG atcfg, ushort wFlag)
 		{
 			// 파라미터를 체크한다.
-			if (this.extChnnl == null || this.bAESKey == null || atcfg == null)
+			if (this.extChnnl == null || bKey == null || atcfg == null)
 			{
 				return false;
 			}
@@ -170,9 +170,9 @@ namespace ForceCom
 
 			System.Buffer.BlockCopy(atcfg.szInfoFolder, 0, this.autocfg.szInfoFolder, 0, 256);
 
-			// Only values the enum names are accepted; a combination passes only if it has its own
-			// named member. Any other value keeps the previous flag.
-			if (Enum.IsDefined(typeof (AutoConfigFlag), wFlag))
+			// Only the named flags, alone or together, are accepted. Any other value keeps the
+			// previous flag.
+			if (0 == (wFlag & ~(ushort)(AutoConfigFlag.Cellular | AutoConfigFlag.Ethernet)))
 			{
 				this.AtCfgFlag = (AutoConfigFlag) wFlag;
 			}
@@ -670,7 +670,7 @@ namespace ForceCom
 				}
 				else
 				{
-					strTitle = ForceComManager.strAppDirectory + "\\" + "ACCNTINFO";
+					strTitle = System.IO.Path.Combine(ForceComManager.strAppDirectory, "ACCNTINFO");
 				}
 
 				try
@@ -685,7 +685,7 @@ namespace ForceCom
 					// The file is named after the first partition account as 8 hex digits, e.g.
 					// Accnt-#00001A2B-Info.xml. Write errors are swallowed and do not change the
 					// result.
-					using (fstrm = System.IO.File.Create(System.String.Format("{0}\\Accnt-#{1:X8}-Info.xml", strTitle, this.dwPartAccnt[0])))
+					using (fstrm = System.IO.File.Create(System.IO.Path.Combine(strTitle, System.String.Format("Accnt-#{0:X8}-Info.xml", this.dwPartAccnt[0]))))
 					{
 						serializer.Serialize(fstrm, config);
 					}
@@ -768,13 +768,12 @@ namespace ForceCom
 			}
 
 			// 보낼 데이타 길이 계산 및 메모리 할당
-			ui32Length = (uint)(4 + bData.Length);
+			ui32Length = (uint)(((1 == pi.Order) ? 3 : 4) + bData.Length);
 
 			bCommand = new byte[ui32Length];
 
 			nIndex = 0;
-			// For a single-entry parameter the frame is id low, id high, length, then data. The
-			// buffer is still 4 + data bytes, so its last byte stays zero and is sent too.
+			// For a single-entry parameter the frame is id low, id high, length, then data.
 			if (1 == pi.Order)
 			{
 				bCommand[nIndex++] = (byte)(pi.Identifier & 0x00FF);
@@ -1127,7 +1126,7 @@ namespace ForceCom
 
 		internal uint ui32AutoConfigID = 0;
 
-		private const string MONITOR_PASSWORD = "MONITOR-PASSWORD-PLACEHOLDER";
+		private const string MONITOR_PASSWORD = "D70DB174-B2BB-4765-871C-1811BDA221E5";
 
 		byte[] bAESKey = new byte[16];
 		AUTOCONFIG autocfg = new AUTOCONFIG();

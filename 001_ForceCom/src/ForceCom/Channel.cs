@@ -16,7 +16,7 @@ namespace ForceCom
     internal abstract class Channel : CriticalFinalizerObject, IDisposable
     {
         /// <summary>default Monitor password</summary>
-        private const string MONITOR_PASSWORD = "YOUR_MONITOR_PASSWORD";
+        private const string MONITOR_PASSWORD = "D70DB174-B2BB-4765-871C-1811BDA221E5";
         /// <summary>the version of ForceCom communication protocol</summary>
         private const UInt16 FORCECOM_VERSION = 1;
         /// <summary>the timeout value of the Inter thread channel</summary>
@@ -2476,6 +2476,7 @@ namespace ForceCom
                     wRetryCounter = 0;
                     break;
                 case ChannelState.Send:
+                    dwCompressedSize = (UInt32)bSend.Length;
                     if (0 == wRetryCounter)
                     {
                         wRetryCounter = wRetryNumber;
@@ -2489,8 +2490,8 @@ namespace ForceCom
                             goto case ChannelState.EndSend;
                         }
                     }
-                    Buffer.BlockCopy(bSend, 0, bOutputBuffer, 0, bSend.Length);
-                    wOutputDataSize = ((UInt16)(bSend.Length));
+                    Buffer.BlockCopy(bSend, 0, bOutputBuffer, 0, (Int32)dwCompressedSize);
+                    wOutputDataSize = ((UInt16)(dwCompressedSize));
                     i64WaitTime = (DateTime.Now.Ticks + i64WaitTimeoutTick);
                     i64StateTime = 0;
                     i64ExtraTime = 0;
@@ -3361,7 +3362,7 @@ namespace ForceCom
                             bReadBuffer = LoopBackGetDataReqData(bData, bXData);
                             if (bReadBuffer == null)
                             {
-                                LoopBackWriteToFile(ForceComManager.strAppDirectory + "\\LoopBackForceCom.Received.request.fail", bData);
+                                LoopBackWriteToFile(Path.Combine(ForceComManager.strAppDirectory, "LoopBackForceCom.Received.request.fail"), bData);
                                 strText = "Fail Get DATA-REQ Data from File";
                                 SetLastResult(LastResult.Error, Encoding.ASCII.GetBytes(strText), 0, (UInt16)(strText.Length));
                                 SetWaitResultAsync(WaitResult.ChnnlStateChanged, ChannelState.Answer);
@@ -3393,7 +3394,7 @@ namespace ForceCom
                             DtTp = ParseDataType(bXData);
                             SetLastResult(LastResult.Write);
                             SetWaitResultAsync(WaitResult.ChnnlStateChanged, ChannelState.Write);
-                            LoopBackWriteToFile(ForceComManager.strAppDirectory + "\\LoopBackForceCom.write", bData);
+                            LoopBackWriteToFile(Path.Combine(ForceComManager.strAppDirectory, "LoopBackForceCom.write"), bData);
                             break;
                         case FrameType.TRANS_STRT:
                             if (wForceComBufferSize <= 88)
@@ -3519,11 +3520,11 @@ namespace ForceCom
                         SetWaitResultAsync(WaitResult.ChnnlStateChanged, ChannelState.Answer);
                         if (DataType.Block == DtTp)
                         {
-                            LoopBackWriteToFile(ForceComManager.strAppDirectory + "\\LoopBackForceCom.frmwr", bWriteBuffer);
+                            LoopBackWriteToFile(Path.Combine(ForceComManager.strAppDirectory, "LoopBackForceCom.frmwr"), bWriteBuffer);
                         }
                         else
                         {
-                            LoopBackWriteToFile(ForceComManager.strAppDirectory + "\\LoopBackForceCom.write", bWriteBuffer);
+                            LoopBackWriteToFile(Path.Combine(ForceComManager.strAppDirectory, "LoopBackForceCom.write"), bWriteBuffer);
                         }
                     }
                     else if (FrameType.TRANS_ABORT == FrmTp)
@@ -3959,7 +3960,7 @@ namespace ForceCom
             }
             try
             {
-                strPathArray = Directory.GetFiles(ForceComManager.strAppDirectory + "\\", "LoopBackForceCom.*.request"); // Target file
+                strPathArray = Directory.GetFiles(ForceComManager.strAppDirectory, "LoopBackForceCom.*.request"); // Target file
                 foreach (String strTmpPath in strPathArray)
                 {
                     if (Enumerable.SequenceEqual(bData, File.ReadAllBytes(strTmpPath)))

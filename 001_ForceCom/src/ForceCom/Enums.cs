@@ -32,6 +32,7 @@ namespace ForceCom
         VirtualKeypad = 3,
         SmartPhoneApp = 4,
         CMS = 5,
+        SECURITY = 6,
     }
 
     [Flags]
@@ -85,6 +86,7 @@ namespace ForceCom
         NET = 3,
         CLOUD = 4,
         EXTERNAL = 5,
+        SOCKET = 6,
     }
 
     [Flags]
@@ -212,6 +214,7 @@ namespace ForceCom
         Pack = 1,
         Block = 2,
         Operation = 3,
+        Control = 4,
     }
 
     internal enum EncryptMode : int
@@ -396,6 +399,7 @@ namespace ForceCom
         ConnectionLost = 161,
         Disconnected = 162,
         Timeout = 163,
+        Set = 164,
         Success = 255,
     }
 

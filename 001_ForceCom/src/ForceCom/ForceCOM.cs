@@ -811,7 +811,7 @@ namespace ForceCom
             {
                 // The parameter description file is read from the application directory. If it
                 // cannot be read, construction fails.
-                PrmInfLst = ForceParameter.ParamInfoList.Read(ForceComManager.strAppDirectory + "\\" + "ForceParam.xml");
+                PrmInfLst = ForceParameter.ParamInfoList.Read(System.IO.Path.Combine(ForceComManager.strAppDirectory, "ForceParam.xml"));
                 Send = new ControlSend(snd);
 
                 extChnnl = new External(new DataTransfer(SendDataCallback));

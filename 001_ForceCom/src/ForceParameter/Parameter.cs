@@ -387,19 +387,19 @@ namespace ForceParameter
 
                     switch (wCodePage)
                     {
-                        case (UInt16)TextCodePage.CP_UTF7:
+                        case (UInt16)TextCodePage.UTF7:
                             // Single-byte and UTF-8/UTF-7 text ends at the first zero byte. With
                             // no zero byte, the whole field is used.
                             i32TempIndex = Array.IndexOf(bData, (Byte)0, i32Index, bPrmLength);
                             i32TempIndex = (-1 == i32TempIndex) ? bPrmLength : (i32TempIndex - i32Index);
                             break;
 
-                        case (UInt16)TextCodePage.CP_UTF8:
+                        case (UInt16)TextCodePage.UTF8:
                             i32TempIndex = Array.IndexOf(bData, (Byte)0, i32Index, bPrmLength);
                             i32TempIndex = (-1 == i32TempIndex) ? bPrmLength : (i32TempIndex - i32Index);
                             break;
 
-                        case (UInt16)TextCodePage.CP1200:
+                        case (UInt16)TextCodePage.UTF16:
                             // UTF-16 text ends at the first zero 16-bit unit. The length found is
                             // then turned back into bytes, so an odd trailing byte is never
                             // decoded.
@@ -1267,13 +1267,13 @@ namespace ForceParameter
         {
             switch (wCodePage)
             {
-                case (UInt16)TextCodePage.CP_UTF7:
+                case (UInt16)TextCodePage.UTF7:
                     return "utf-7";
 
-                case (UInt16)TextCodePage.CP_UTF8:
+                case (UInt16)TextCodePage.UTF8:
                     return "utf-8";
 
-                case (UInt16)TextCodePage.CP1200:
+                case (UInt16)TextCodePage.UTF16:
                     return "utf-16";
 
                 case 12000:
