@@ -125,4 +125,47 @@ namespace ForceCom.Tests
             return true;
         }
     }
+
+    /// <summary>
+    /// Plays the host between a library object that talks through a send delegate (AutoConfig, Control) and a NET panel:
+    /// Send writes to the panel, every chunk the panel answers goes to receive.
+    /// </summary>
+    internal sealed class PanelLink : IDisposable
+    {
+        private readonly TcpClient tcp = new TcpClient();
+
+        public PanelLink(int i32Port, Action<byte[]> receive)
+        {
+            tcp.Connect(IPAddress.Loopback, i32Port);
+            NetworkStream strm = tcp.GetStream();
+            Thread thrd = new Thread(() =>
+            {
+                byte[] bBuffer = new byte[4105];
+                int i32Read;
+                try
+                {
+                    while (0 < (i32Read = strm.Read(bBuffer, 0, bBuffer.Length)))
+                    {
+                        receive(bBuffer.Take(i32Read).ToArray());
+                    }
+                }
+                catch (Exception)
+                {
+                    // the link was closed
+                }
+            });
+            thrd.IsBackground = true;
+            thrd.Start();
+        }
+
+        public void Send(byte[] bBuffer, uint dwSize)
+        {
+            try { tcp.GetStream().Write(bBuffer, 0, (int)dwSize); } catch (Exception) { }
+        }
+
+        public void Dispose()
+        {
+            tcp.Close();
+        }
+    }
 }

@@ -3171,6 +3171,7 @@ namespace ForceCom
                     {
                         case FrameType.ADM_CID:
                         case FrameType.NULL:
+                            SetLastResult(LastResult.Success);
                             SetWaitResultAsync(WaitResult.ChnnlStateChanged, ChannelState.Answer);
                             break;
                         case FrameType.PAIR:
