@@ -1,7 +1,11 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using ForceCom;
+using ForceParameter;
 using Xunit;
 
 namespace ForceCom.Tests
@@ -148,6 +152,98 @@ namespace ForceCom.Tests
                 {
                     ForceComManager.CloseChannel(dwId);
                 }
+            }
+        }
+
+        /// <summary>A parameter's record as the panel sends it: id (bit 15 set when indexed), length, order when indexed, value.</summary>
+        private static byte[] Record(ParamInfo pi, byte bOrder, byte[] bValue)
+        {
+            byte[] bHeader = (1 == pi.Order) ?
+                new byte[] { (byte)pi.Identifier, (byte)(pi.Identifier >> 8), (byte)bValue.Length } :
+                new byte[] { (byte)pi.Identifier, (byte)((pi.Identifier | 0x8000) >> 8), (byte)bValue.Length, bOrder };
+            return bHeader.Concat(bValue).ToArray();
+        }
+
+        /// <summary>Lets the panel answer the authentication request: a master installer of partition 1 at panel "Office".</summary>
+        private static ParamInfoList AnswerAuthentication()
+        {
+            ParamInfoList prminflst = ParamInfoList.Read(Path.Combine(LoopbackPanel.Folder, "ForceParam.xml"));
+            byte[] bResponse = Record(prminflst.GetParamInfo("Panel Version"), 1, Encoding.ASCII.GetBytes("FORCE___________STD_____010100EN"))
+                .Concat(Record(prminflst.GetParamInfo("System Name"), 1, Encoding.ASCII.GetBytes("Office")))
+                .Concat(Record(prminflst.GetParamInfo("Authentication Type"), 1, new byte[] { (byte)CodeType.MasterInstaller, 0, 1, 0, 0, 0 }))
+                .Concat(Record(prminflst.GetParamInfo("Number of Installed Zones"), 1, new byte[] { 0 })).ToArray();
+            LoopbackPanel.Answer("authentication", AuthenticationInfo.GetRequest(prminflst).Take(32).ToArray(), bResponse);
+            return prminflst;
+        }
+
+        [Fact]
+        public void AutoConfigReadsThePanelsAccounts()
+        {
+            int i32Port;
+            ParamInfoList prminflst = AnswerAuthentication();
+            ParamInfo piAccount = prminflst.GetParamInfo("Channel  Partition1 Accounts Network Ip");
+            LoopbackPanel.Answer("account", new byte[] { (byte)piAccount.Identifier, (byte)(piAccount.Identifier >> 8), (byte)piAccount.Identifier, (byte)(piAccount.Identifier >> 8), 1, 0, 1, 0 },
+                Record(piAccount, 1, new byte[] { 0x2B, 0x1A, 0, 0 }));
+            string strInfo = Path.Combine(LoopbackPanel.Folder, "ACCNTINFO", "Accnt-#00001A2B-Info.xml");
+            File.Delete(strInfo);
+            AUTOCONFIG autocfg = new AUTOCONFIG();
+            Buffer.BlockCopy(Encoding.ASCII.GetBytes("1234"), 0, autocfg.szRemoteCode, 0, 4);
+            byte[] bKey = Enumerable.Range(1, 16).Select(i => (byte)i).ToArray();
+            uint[] dwAccnt = new uint[16];
+
+            using (LoopbackPanel panel = LoopbackPanel.Net("1234", out i32Port, (byte)ApplicationType.CMS))
+            {
+                uint dwId = 0;
+                using (PanelLink link = new PanelLink(i32Port, bData => ForceComManager.ReceiveAutoConfig(dwId, bData, (uint)bData.Length)))
+                {
+                    dwId = ForceComManager.CreateAutoConfig((id, bData, dwSize) => link.Send(bData, dwSize));
+                    Assert.NotEqual(0u, dwId);
+                    try
+                    {
+                        Assert.True(ForceComManager.SetAutoConfig(dwId, bKey, (uint)bKey.Length, autocfg, (ushort)(AutoConfigFlag.Ethernet | AutoConfigFlag.Cellular)));
+                        Assert.True(LoopbackPanel.WaitFor(() => ForceComManager.GetAutoConfig(dwId, dwAccnt, (uint)dwAccnt.Length), 30000));
+                    }
+                    finally
+                    {
+                        Assert.True(ForceComManager.CloseAutoConfig(dwId));
+                    }
+                }
+            }
+
+            Assert.Equal(0x1A2Bu, dwAccnt[0]);
+            Assert.Contains("<SystemName>Office</SystemName>", File.ReadAllText(strInfo));
+        }
+
+        [Fact]
+        public void ControlSignsInAndDatagramsReachTheRelay()
+        {
+            int i32Port;
+            AnswerAuthentication();
+            using (LoopbackPanel panel = LoopbackPanel.Net("1234", out i32Port, (byte)ApplicationType.CMS))
+            {
+                uint dwId = 0;
+                using (PanelLink link = new PanelLink(i32Port, bData => ForceComManager.ReceiveControl(dwId, bData, (uint)bData.Length)))
+                {
+                    dwId = ForceComManager.CreateControl((id, bData, dwSize) => link.Send(bData, dwSize));
+                    Assert.NotEqual(0u, dwId);
+                    try
+                    {
+                        Assert.Equal("psw=1234|outon=Ext1", ForceComManager.OperateControl(dwId, "psw=1234|outon=Ext1", null));
+                    }
+                    finally
+                    {
+                        Assert.True(ForceComManager.CloseControl(dwId));
+                    }
+                }
+            }
+
+            // the IP relay device is this socket
+            using (UdpClient relay = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            {
+                IPEndPoint ep = (IPEndPoint)relay.Client.LocalEndPoint;
+                Assert.Equal("outon=Ext1;Success|outoff=Ext2;Success", ForceComManager.OperateDatagrammControl("url=127.0.0.1:" + ep.Port + "|outon=Ext1|outoff=Ext2"));
+                Assert.Equal("11:5", Encoding.ASCII.GetString(relay.Receive(ref ep)));
+                Assert.Equal("22:5", Encoding.ASCII.GetString(relay.Receive(ref ep)));
             }
         }
     }

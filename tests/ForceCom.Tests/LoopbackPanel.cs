@@ -69,10 +69,20 @@ namespace ForceCom.Tests
             ForceComManager.CloseChannel(Id);
         }
 
-        /// <summary>The program folder, where the panel looks for its files.</summary>
+        /// <summary>The program folder, where the panel looks for its files and ForceCom for ForceParam.xml.</summary>
         public static string Folder
         {
-            get { return Path.GetDirectoryName(typeof(ForceComManager).Assembly.Location); }
+            get
+            {
+                string strFolder = Path.GetDirectoryName(typeof(ForceComManager).Assembly.Location);
+                string strParam = Path.Combine(strFolder, "ForceParam.xml");
+                // xunit may load a shadow copy of ForceCom.dll; its data file then joins it there
+                if (!File.Exists(strParam))
+                {
+                    File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ForceParam.xml"), strParam);
+                }
+                return strFolder;
+            }
         }
 
         /// <summary>Lets the panel answer request with response.</summary>

@@ -1018,7 +1018,7 @@ namespace ForceCom
                                 bOffset = 0;
                                 while(bOffset < PrmInf.OrderAccess.Count)
                                 {
-                                    PrmInf.OrderAccess[bOffset] = (ForceParameter.ParameterAccess)((Byte)PrmInf.OrderAccess[bOffset] & ~(Byte)ForceParameter.ParameterAccess.Write);
+                                    PrmInf.OrderAccess[(Byte)(bOffset + 1)] = (ForceParameter.ParameterAccess)((Byte)PrmInf.OrderAccess[(Byte)(bOffset + 1)] & ~(Byte)ForceParameter.ParameterAccess.Write);
                                     bOffset++;
                                 }
                             }

@@ -611,13 +611,13 @@ namespace ForceCom
                 sport.PortName = strPortSettings[0];
                 sport.BaudRate = Int32.Parse(strPortSettings[1]);
                 sport.Parity = (Parity)Enum.Parse(typeof(Parity), strPortSettings[2], true);
-                sport.ParityReplace = (Byte)0;
+                try { sport.ParityReplace = (Byte)0; } catch (NotImplementedException) { } // Mono's SerialPort lacks this setter
                 sport.DataBits = Int32.Parse(strPortSettings[3]);
                 sport.StopBits = (StopBits)Enum.Parse(typeof(StopBits), strPortSettings[4], true);
                 sport.Handshake = Handshake.None;
                 // A threshold of 1 means the port raises its data-received event for every single
                 // byte.
-                sport.ReceivedBytesThreshold = 1;
+                try { sport.ReceivedBytesThreshold = 1; } catch (NotImplementedException) { } // Mono's SerialPort lacks this setter
                 sport.Open();
                 
                 StartChannelThread();

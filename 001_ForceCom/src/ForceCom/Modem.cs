@@ -138,12 +138,12 @@ namespace ForceCom
                 mport.BaudRate = Int32.Parse(strPortSettings[1]);
                 mport.Parity = (Parity)Enum.Parse(typeof(Parity), strPortSettings[2], true);
                 // Zero turns off parity-error byte replacement.
-                mport.ParityReplace = 0;
+                try { mport.ParityReplace = 0; } catch (NotImplementedException) { } // Mono's SerialPort lacks this setter
                 mport.DataBits = Int32.Parse(strPortSettings[3]);
                 mport.StopBits = (StopBits)Enum.Parse(typeof(StopBits), strPortSettings[4], true);
                 mport.Handshake = Handshake.None;
 
-                mport.ReceivedBytesThreshold = 1;
+                try { mport.ReceivedBytesThreshold = 1; } catch (NotImplementedException) { } // Mono's SerialPort lacks this setter
 
                 mport.Open();
 
