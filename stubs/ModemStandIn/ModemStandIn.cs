@@ -36,6 +36,7 @@ namespace StandIn
         private readonly Dictionary<int, int> dctRegisters = new Dictionary<int, int>();
         private readonly StringBuilder sbCommand = new StringBuilder();
         private readonly Process prcsPty;
+        private readonly string strPty;
         private readonly Stream strmToPort;
         private readonly Stream strmFromPort;
         private readonly Timer tmrRing;
@@ -53,6 +54,7 @@ namespace StandIn
         public ModemStandIn(string strPtyPath, IDictionary<string, string> phoneBook)
         {
             dctPhoneBook = new Dictionary<string, string>(phoneBook);
+            strPty = strPtyPath;
             prcsPty = Process.Start(new ProcessStartInfo("socat", "PTY,raw,echo=0,link=" + strPtyPath + " STDIO")
             {
                 UseShellExecute = false,
@@ -96,6 +98,8 @@ namespace StandIn
             }
             prcsPty.WaitForExit(2000);
             prcsPty.Dispose();
+            // killed, socat leaves its link behind
+            File.Delete(strPty);
         }
 
         public static void Main(string[] args)

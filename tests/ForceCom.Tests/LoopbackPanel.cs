@@ -74,14 +74,7 @@ namespace ForceCom.Tests
         {
             get
             {
-                string strFolder = Path.GetDirectoryName(typeof(ForceComManager).Assembly.Location);
-                string strParam = Path.Combine(strFolder, "ForceParam.xml");
-                // xunit may load a shadow copy of ForceCom.dll; its data file then joins it there
-                if (!File.Exists(strParam))
-                {
-                    File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ForceParam.xml"), strParam);
-                }
-                return strFolder;
+                return Path.GetDirectoryName(typeof(ForceComManager).Assembly.Location);
             }
         }
 

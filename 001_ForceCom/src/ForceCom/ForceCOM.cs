@@ -667,7 +667,7 @@ namespace ForceCom
         {
             try
             {
-                return sport.BaseStream.BeginRead(buffer, offset, count, callback, state);
+                return new Func<Byte[], Int32, Int32, Int32>(sport.BaseStream.Read).BeginInvoke(buffer, offset, count, callback, state); // a delegate: Mono's stream would hold writes back behind a pending BeginRead
             }
             catch
             {
@@ -679,7 +679,7 @@ namespace ForceCom
         {
             try
             {
-                return sport.BaseStream.EndRead(asncrslt);
+                return ((Func<Byte[], Int32, Int32, Int32>)((System.Runtime.Remoting.Messaging.AsyncResult)asncrslt).AsyncDelegate).EndInvoke(asncrslt);
             }
             catch
             {

@@ -276,7 +276,7 @@ namespace ForceCom
         {
             try
             {
-                return mport.BaseStream.BeginRead(buffer, offset, count, callback, state);
+                return new Func<Byte[], Int32, Int32, Int32>(mport.BaseStream.Read).BeginInvoke(buffer, offset, count, callback, state); // a delegate: Mono's stream would hold writes back behind a pending BeginRead
             }
             catch
             {
@@ -288,7 +288,7 @@ namespace ForceCom
         {
             try
             {
-                return mport.BaseStream.EndRead(asncrslt);
+                return ((Func<Byte[], Int32, Int32, Int32>)((System.Runtime.Remoting.Messaging.AsyncResult)asncrslt).AsyncDelegate).EndInvoke(asncrslt);
             }
             catch
             {
