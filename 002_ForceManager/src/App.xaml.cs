@@ -101,7 +101,7 @@ namespace ForceManager
 
         /// <summary>
         /// Full language name (English or native) to the two letters of its ForceManager.??.xaml file;
-        /// an unknown name gives an empty string.
+        /// an unknown name is given back as it is, as LanguageShortToFull gives back unknown letters.
         /// </summary>
         public string LanguageFullToShort(string strLanguage)
         {
@@ -119,7 +119,7 @@ namespace ForceManager
                 case "Español":
                     return ("es");
                 default:
-                    return (string.Empty);
+                    return (strLanguage);
             }
         }
 

@@ -75,7 +75,7 @@ namespace ForceManager
             cldmtdt = tblvw.ColHeaderList[i32ColCellIndex];
             cldmtdt.DefaultValue = "KeyfobESN";
 
-            for (i32ColCntr = 1; i32ColCntr <= i32ExportImportEncryptBlockSize; i32ColCntr++)
+            for (i32ColCntr = 1; i32ColCntr <= 16; i32ColCntr++)
             {
                 i32ColCellIndex++;
 
@@ -123,7 +123,7 @@ namespace ForceManager
                 cldmtdt.Identifier = 2140;
                 cldmtdt.Order = (byte)i32RowCntr;
 
-                for (i32ColCntr = 0; i32ColCntr < i32ExportImportEncryptBlockSize; i32ColCntr++)
+                for (i32ColCntr = 0; i32ColCntr < 16; i32ColCntr++)
                 {
                     i32ColCellIndex++;
 
@@ -191,7 +191,7 @@ namespace ForceManager
 
             CreateZonesTable(tblvw, "ZonesPartitions", true);
 
-            for (i32ColCntr = 1; i32ColCntr <= i32ExportImportEncryptBlockSize; i32ColCntr++)
+            for (i32ColCntr = 1; i32ColCntr <= 16; i32ColCntr++)
             {
                 tblvw.ColHeaderList.Add(new CellMetadata());
                 cldmtdt = tblvw.ColHeaderList[tblvw.ColHeaderList.Count - 1];
@@ -203,7 +203,7 @@ namespace ForceManager
 
             for (i32RowCntr = 1; i32RowCntr <= tblvw.RowViewList.Count; i32RowCntr++)
             {
-                for (i32ColCntr = 0; i32ColCntr < i32ExportImportEncryptBlockSize; i32ColCntr++)
+                for (i32ColCntr = 0; i32ColCntr < 16; i32ColCntr++)
                 {
                     tblvw.RowViewList[i32RowCntr - 1].CellMetadataList.Add(new CellMetadata());
                     cldmtdt = tblvw.RowViewList[i32RowCntr - 1].CellMetadataList[tblvw.RowViewList[i32RowCntr - 1].CellMetadataList.Count - 1];

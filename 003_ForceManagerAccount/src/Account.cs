@@ -22,9 +22,9 @@ namespace ForceManagerAccount
 
         public List<string> LogList;
 
-        public const int i32AccountTableOffset = 24727;
+        private const int i32AccountTableOffset = 24727;
 
-        public const int i32SlotSize = 501504;
+        private const int i32SlotSize = 501504;
 
         /// <summary>
         /// The parameter list and the log follow the 16-byte key and the AccountInfo record of a slot.

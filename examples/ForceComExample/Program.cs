@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
@@ -35,12 +36,16 @@ namespace ForceComExample
             // The panel listens on a free port of this machine.
             TcpListener lstnr = new TcpListener(IPAddress.Loopback, 0);
             lstnr.Start();
-            string strTarget = "127.0.0.1:" + ((IPEndPoint)lstnr.LocalEndpoint).Port;
+            int i32Port = ((IPEndPoint)lstnr.LocalEndpoint).Port;
+            string strTarget = "127.0.0.1:" + i32Port;
             lstnr.Stop();
             uint dwPanel = ForceComManager.CreateChannel((byte)ChannelType.NET, string.Empty, string.Empty);
             ForceComManager.SetWaitTimeout(dwPanel, MonitorPassword, 5);
             ForceComManager.ConnectChannel(dwPanel, strTarget, "1234", (byte)ConnectMode.LOOPBACK, 0, null, (id, code, text, size) => { });
-            Thread.Sleep(500);
+            for (int i = 0; (i < 500) && !IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpListeners().Any(ep => ep.Port == i32Port); i++)
+            {
+                Thread.Sleep(20);
+            }
 
             uint dwClient = ForceComManager.CreateChannel((byte)ChannelType.NET, string.Empty, string.Empty);
             ForceComManager.SetWaitTimeout(dwClient, MonitorPassword, 5);

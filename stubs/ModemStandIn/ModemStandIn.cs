@@ -3,11 +3,11 @@
 // verbose basic result codes (OK, CONNECT, RING, NO CARRIER, ERROR).
 // - Its serial port is a pseudo-terminal that socat makes at the path given; the MODEM channel
 //   opens that path in the COM port's place ("/tmp/modem,9600,None,8,One").
-// - It answers AT command lines there: Z, E, V, Q, X, L, M, &<x>, S<n>=<v>, S<n>?, H, O, A, D.
+// - It answers AT command lines there: Z, E, V, X, L, M, &<x>, S<n>=<v> (accepted, no effect), H, A, D.
 // - The phone line is TCP on this machine. ATD<number> calls the address that the phone book
 //   gives for the number (a panel listening there, e.g. ForceCom's LOOPBACK panel on a NET
 //   channel), or answers NO CARRIER. Ring(address) is an incoming call from the panel at that
-//   address: RING every second until ATA (or S0 rings) connects to it.
+//   address: RING every second until ATA connects to it.
 // - Once connected it carries the bytes both ways; "+++" alone goes back to command mode and
 //   ATH0 hangs up; the line dropping gives NO CARRIER.
 // The tests start it in-process (ForceCom.Tests links this file). By hand:
@@ -29,11 +29,9 @@ namespace StandIn
     {
         private const int RING_INTERVAL = 1000;
         private const int RING_COUNT = 30;
-        private const int MAX_COMMAND_LENGTH = 80;
 
         private readonly object oSync = new object();
         private readonly Dictionary<string, string> dctPhoneBook;
-        private readonly Dictionary<int, int> dctRegisters = new Dictionary<int, int>();
         private readonly StringBuilder sbCommand = new StringBuilder();
         private readonly Process prcsPty;
         private readonly string strPty;
@@ -48,7 +46,6 @@ namespace StandIn
         private bool blDataMode;
         private bool blEcho = true;
         private bool blVerbose = true;
-        private bool blQuiet;
 
         /// <summary>Makes the pty at strPtyPath; phoneBook maps a number to "host:port".</summary>
         public ModemStandIn(string strPtyPath, IDictionary<string, string> phoneBook)
@@ -201,17 +198,8 @@ namespace StandIn
                         break;
                     case '\n':
                         break;
-                    case '\b':
-                        if (sbCommand.Length > 0)
-                        {
-                            sbCommand.Length--;
-                        }
-                        break;
                     default:
-                        if (sbCommand.Length < MAX_COMMAND_LENGTH)
-                        {
-                            sbCommand.Append((char)bBuffer[i]);
-                        }
+                        sbCommand.Append((char)bBuffer[i]);
                         break;
                 }
             }
@@ -221,7 +209,6 @@ namespace StandIn
         private void Command(string strLine)
         {
             int i = 2;
-            int i32Register;
             char c;
 
             if (!strLine.StartsWith("AT"))
@@ -240,17 +227,12 @@ namespace StandIn
                         HangUp();
                         blEcho = true;
                         blVerbose = true;
-                        blQuiet = false;
-                        dctRegisters.Clear();
                         break;
                     case 'E':
                         blEcho = (1 == Number(strLine, ref i));
                         break;
                     case 'V':
                         blVerbose = (1 == Number(strLine, ref i));
-                        break;
-                    case 'Q':
-                        blQuiet = (1 == Number(strLine, ref i));
                         break;
                     case 'X':
                     case 'L':
@@ -267,37 +249,18 @@ namespace StandIn
                         Number(strLine, ref i);
                         break;
                     case 'S':
-                        i32Register = Number(strLine, ref i);
-                        if ((i < strLine.Length) && ('=' == strLine[i]))
-                        {
-                            i++;
-                            dctRegisters[i32Register] = Number(strLine, ref i);
-                        }
-                        else if ((i < strLine.Length) && ('?' == strLine[i]))
-                        {
-                            i++;
-                            ToPort(Encoding.ASCII.GetBytes("\r\n" + Register(i32Register).ToString("D3") + "\r\n"));
-                        }
-                        else
+                        Number(strLine, ref i);
+                        if ((i >= strLine.Length) || ('=' != strLine[i++]))
                         {
                             Result("ERROR", 4);
                             return;
                         }
+                        Number(strLine, ref i);
                         break;
                     case 'H':
                         Number(strLine, ref i);
                         HangUp();
                         break;
-                    case 'O':
-                        Number(strLine, ref i);
-                        if (tcpLine == null)
-                        {
-                            Result("NO CARRIER", 3);
-                            return;
-                        }
-                        blDataMode = true;
-                        Result("CONNECT", 1);
-                        return;
                     case 'A':
                         Answer();
                         return;
@@ -321,13 +284,6 @@ namespace StandIn
                 i32Value = (i32Value * 10) + (strLine[i++] - '0');
             }
             return (i32Value);
-        }
-
-        private int Register(int i32Register)
-        {
-            int i32Value;
-
-            return (dctRegisters.TryGetValue(i32Register, out i32Value) ? i32Value : 0);
         }
 
         // Dial modifiers (T, P, W, commas) are skipped: the number is its digits, * and #.
@@ -435,19 +391,11 @@ namespace StandIn
                     return;
                 }
                 Result("RING", 2);
-                if ((Register(0) > 0) && (i32Rings >= Register(0)))
-                {
-                    Answer();
-                }
             }
         }
 
         private void Result(string strResult, int i32Code)
         {
-            if (blQuiet)
-            {
-                return;
-            }
             ToPort(Encoding.ASCII.GetBytes(blVerbose ? ("\r\n" + strResult + "\r\n") : (i32Code.ToString() + "\r")));
         }
 

@@ -97,7 +97,9 @@ namespace ForceCom.Tests
             byte[] bWrite = { 0x02, 0x00, 0x06, 26, 26, 93, 91, 13, 10 };
             // large enough for a transaction, compressed with LZ77
             byte[] bLarge = Enumerable.Range(0, 20000).Select(i => (byte)((i % 700 < 350) ? (i % 7) : (i * 31 / 3))).ToArray();
+            byte[] bLargeRequest = { 0x02, 0x00, 0x02, 0x00, 0x01, 0x00, 0x01, 0x00 };
             LoopbackPanel.Answer("record", bRequest, bRecord);
+            LoopbackPanel.Answer("large", bLargeRequest, bLarge);
             string strWrite = LoopbackPanel.Fresh("LoopBackForceCom.write");
 
             InSession(dwId =>
@@ -108,6 +110,12 @@ namespace ForceCom.Tests
                 Buffer.BlockCopy(bRequest, 0, bBuffer, 0, bRequest.Length);
                 Assert.True(ForceComManager.ReadChannel(dwId, bBuffer, (uint)bRequest.Length, (byte)DataType.Record, ref dwRead, null, null));
                 Assert.Equal(bRecord, bBuffer.Take((int)dwRead).ToArray());
+
+                // the panel's large answer comes back as a compressed transaction, decompressed in the caller's buffer
+                byte[] bLargeBuffer = new byte[bLarge.Length];
+                Buffer.BlockCopy(bLargeRequest, 0, bLargeBuffer, 0, bLargeRequest.Length);
+                Assert.True(ForceComManager.ReadChannel(dwId, bLargeBuffer, (uint)bLargeRequest.Length, (byte)DataType.Record, ref dwRead, null, null));
+                Assert.Equal(bLarge, bLargeBuffer.Take((int)dwRead).ToArray());
 
                 Assert.True(ForceComManager.WriteChannel(dwId, bWrite, (uint)bWrite.Length, (byte)DataType.Record, (byte)CompressionMode.LZ77, ref dwWritten, null, null));
                 Assert.Equal(bWrite, LoopbackPanel.ReadWhenWritten(strWrite, bWrite.Length));
@@ -241,6 +249,7 @@ namespace ForceCom.Tests
             using (UdpClient relay = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
             {
                 IPEndPoint ep = (IPEndPoint)relay.Client.LocalEndPoint;
+                relay.Client.ReceiveTimeout = 10000;
                 Assert.Equal("outon=Ext1;Success|outoff=Ext2;Success", ForceComManager.OperateDatagrammControl("url=127.0.0.1:" + ep.Port + "|outon=Ext1|outoff=Ext2"));
                 Assert.Equal("11:5", Encoding.ASCII.GetString(relay.Receive(ref ep)));
                 Assert.Equal("22:5", Encoding.ASCII.GetString(relay.Receive(ref ep)));

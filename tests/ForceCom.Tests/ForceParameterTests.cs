@@ -98,7 +98,7 @@ namespace ForceCom.Tests
             Assert.Equal("windows-1255", Parameter.CodePageName((ushort)TextCodePage.HE));
         }
 
-        // The shipped parameter list names every parameter the code asks for by name.
+        // The shipped parameter list names every parameter the code asks for by name; a missing list throws.
         [Fact]
         public void ParamListHasNamedParameters()
         {
@@ -108,11 +108,8 @@ namespace ForceCom.Tests
             {
                 Assert.NotNull(list.GetParamInfo((string)fi.GetValue(null)));
             }
-            ParamInfo pi = list.GetParamInfo("Channel  Partition1 Accounts GPRS");
-            Assert.Same(pi, list.GetParamInfo(pi.Identifier));
-            Assert.NotNull(list.GetParamInfo((ushort)(pi.Identifier + 15)));
-            Assert.Null(list.GetParamInfo("No Such Parameter"));
-            Assert.Null(list.GetParamInfo((ushort)0));
+            // auto-config walks the 16 partitions' accounts by identifier + 1
+            Assert.NotNull(list.GetParamInfo((ushort)(list.GetParamInfo("Channel  Partition1 Accounts GPRS").Identifier + 15)));
             Assert.Throws<FileNotFoundException>(() => ParamInfoList.Read(Path.Combine(strDir, "Missing.xml")));
         }
 

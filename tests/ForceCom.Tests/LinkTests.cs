@@ -62,9 +62,9 @@ namespace ForceCom.Tests
                     Assert.True(LoopbackPanel.WaitFor(() => File.Exists(strPty + "p") && File.Exists(strPty + "c")));
                     using (LoopbackPanel panel = new LoopbackPanel(ChannelType.COMM, strPty + "p" + strSerial, strPty + "p", strCode))
                     {
-                        // the panel empties its port when it starts to wait: let it, so that SES-REQ is not lost
-                        System.Threading.Thread.Sleep(300);
+                        // the panel empties its port when it starts to wait: a SES-REQ sent before that is lost, and resent
                         uint dwId = Client(ChannelType.COMM, strPty + "c" + strSerial, string.Empty);
+                        Assert.True(ForceComManager.SetRetryNumber(dwId, Pw, 3));
                         try
                         {
                             Assert.True(ForceComManager.ConnectChannel(dwId, string.Empty, strCode, (byte)ConnectMode.ORIGIN, 0, null, null), ForceComManager.GetLastResultText(dwId));
