@@ -391,7 +391,7 @@ VOID_2:
 					goto VOID_2;
 				}
 
-				pr2 = AccntForceManager.PrmInfLst.ForceComRequestRange( athntinf, ref ind, ref n, ln );
+				pr2 = AccntForceManager.PrmInfLst.ForceComRequestRange( athntinf, ref ind, ref n, ln, ( 4 * ( ui16ForceComBufferSize - 94 ) ) / 5 );
 				if (( null == pr2 ) || ( 0 == pr2.Length ))
 				{
 					if ( ind >= AccntForceManager.ParamList.Count )

@@ -12,10 +12,10 @@
 // - Refusals are HTTP errors whose reason phrase names the cause: InvalidPairCode,
 //   InvalidPairEntityID, InvalidPanel, InvalidSession; a panel that does not answer within
 //   RAW_TIMEOUT gives "ActionFaild-FC_Timeout" (the text that Cloud leaves out of its result).
-// The tests start it in-process (ForceCom.Tests links this file). By hand:
-//   mcs -r:System.Web.Extensions -out:CloudRelayStandIn.exe stubs/CloudRelayStandIn/CloudRelayStandIn.cs
+// The tests start it in-process (ForceCom.Tests links this file). By hand (README, "The links by hand"):
 //   mono CloudRelayStandIn.exe 8080 1234=127.0.0.1:7001
-// then the cloud address "http://127.0.0.1:8080" and pair code 1234 reach that panel.
+// then the cloud address "http://127.0.0.1:8080" and pair code 1234 reach that panel; it runs until
+// its standard input ends.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -3,17 +3,17 @@
 // verbose basic result codes (OK, CONNECT, RING, NO CARRIER, ERROR).
 // - Its serial port is a pseudo-terminal that socat makes at the path given; the MODEM channel
 //   opens that path in the COM port's place ("/tmp/modem,9600,None,8,One").
-// - It answers AT command lines there: Z, E, V, X, L, M, &<x>, S<n>=<v> (accepted, no effect), H, A, D.
+// - It answers AT command lines there: Z, E, V, H, A, D; the setting commands of an init string
+//   (<letter><n>, &<x><n>, S<n>=<v>, +<name>=<values>) are accepted with no effect.
 // - The phone line is TCP on this machine. ATD<number> calls the address that the phone book
 //   gives for the number (a panel listening there, e.g. ForceCom's LOOPBACK panel on a NET
 //   channel), or answers NO CARRIER. Ring(address) is an incoming call from the panel at that
 //   address: RING every second until ATA connects to it.
 // - Once connected it carries the bytes both ways; "+++" alone goes back to command mode and
 //   ATH0 hangs up; the line dropping gives NO CARRIER.
-// The tests start it in-process (ForceCom.Tests links this file). By hand:
-//   mcs -out:ModemStandIn.exe stubs/ModemStandIn/ModemStandIn.cs
+// The tests start it in-process (ForceCom.Tests links this file). By hand (README, "The links by hand"):
 //   mono ModemStandIn.exe /tmp/modem 5551234=127.0.0.1:7001
-// and a line "ring 127.0.0.1:7001" on its standard input rings the port.
+// and a line "ring 127.0.0.1:7001" on its standard input rings the port; it runs until that input ends.
 // Mono's SerialPort opens a pty only with stubs/ModemStandIn/ptylines.c preloaded.
 using System;
 using System.Collections.Generic;
@@ -234,11 +234,6 @@ namespace StandIn
                     case 'V':
                         blVerbose = (1 == Number(strLine, ref i));
                         break;
-                    case 'X':
-                    case 'L':
-                    case 'M':
-                        Number(strLine, ref i);
-                        break;
                     case '&':
                         if ((i >= strLine.Length) || !Char.IsLetter(strLine[i]))
                         {
@@ -267,9 +262,21 @@ namespace StandIn
                     case 'D':
                         Dial(strLine.Substring(i));
                         return;
+                    case '+':
+                        // an extended setting (+MS=...) runs to ';' or the end of the line
+                        while ((i < strLine.Length) && (';' != strLine[i++]))
+                        {
+                        }
+                        break;
                     default:
-                        Result("ERROR", 4);
-                        return;
+                        if (!Char.IsLetter(c))
+                        {
+                            Result("ERROR", 4);
+                            return;
+                        }
+                        // a setting (X0, L1, M0, B1 ...)
+                        Number(strLine, ref i);
+                        break;
                 }
             }
             Result("OK", 0);

@@ -1,10 +1,14 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using ForceCom;
+using ForceManagerAccount;
 using ForceParameter;
 using Xunit;
 
@@ -55,12 +59,12 @@ namespace ForceCom.Tests
                     Assert.True(ForceComManager.IsChannelConnected(dwId));
                     Assert.True(ForceComManager.IsChannelInSession(dwId));
 
-                    ForceComManager.StopSession(dwId);
-                    Assert.True(LoopbackPanel.WaitFor(() => !ForceComManager.IsChannelInSession(dwId)));
+                    Assert.True(ForceComManager.StopSession(dwId), ForceComManager.GetLastResultText(dwId));
+                    Assert.False(ForceComManager.IsChannelInSession(dwId));
                     Assert.True(ForceComManager.IsChannelConnected(dwId));
 
-                    ForceComManager.DisconnectChannel(dwId);
-                    Assert.True(LoopbackPanel.WaitFor(() => !ForceComManager.IsChannelConnected(dwId)));
+                    Assert.True(ForceComManager.DisconnectChannel(dwId), ForceComManager.GetLastResultText(dwId));
+                    Assert.False(ForceComManager.IsChannelConnected(dwId));
                 }
                 finally
                 {
@@ -69,8 +73,8 @@ namespace ForceCom.Tests
             }
         }
 
-        /// <summary>Connects a NET client to a fresh panel, runs the steps in session, then closes both.</summary>
-        private static void InSession(Action<uint> steps)
+        /// <summary>Connects a NET client (with the buffer size given, before it connects) to a fresh panel, runs the steps in session, then closes both.</summary>
+        private static void InSession(Action<uint> steps, ushort wBufferSize = 0)
         {
             int i32Port;
             using (LoopbackPanel panel = LoopbackPanel.Net("1234", out i32Port))
@@ -78,6 +82,7 @@ namespace ForceCom.Tests
                 uint dwId = NetClient();
                 try
                 {
+                    Assert.True((0 == wBufferSize) || ForceComManager.SetBufferSize(dwId, wBufferSize));
                     Assert.True(ForceComManager.ConnectChannel(dwId, "127.0.0.1:" + i32Port, "1234", (byte)ConnectMode.ORIGIN, 0, null, null));
                     steps(dwId);
                 }
@@ -85,6 +90,27 @@ namespace ForceCom.Tests
                 {
                     ForceComManager.CloseChannel(dwId);
                 }
+            }
+        }
+
+        [Fact]
+        public void LogsInUnderACultureWithAnotherTimeSeparator()
+        {
+            // frames carry "_HH:mm:ss": under fi-FI the time separator is '.'
+            CultureInfo ciThread = Thread.CurrentThread.CurrentCulture;
+            CultureInfo ciDefault = CultureInfo.DefaultThreadCurrentCulture;
+            CultureInfo ciFinnish = new CultureInfo("fi-FI");
+            Assert.Equal(".", ciFinnish.DateTimeFormat.TimeSeparator);
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = ciFinnish;
+                CultureInfo.DefaultThreadCurrentCulture = ciFinnish;
+                InSession(dwId => Assert.True(ForceComManager.IsChannelInSession(dwId)));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = ciThread;
+                CultureInfo.DefaultThreadCurrentCulture = ciDefault;
             }
         }
 
@@ -184,6 +210,70 @@ namespace ForceCom.Tests
             return prminflst;
         }
 
+        /// <summary>
+        /// Read > Configuration as the program runs it: the whole list in requests that fit the channel's buffer
+        /// (Main's 1,000 bytes with replies up to 64 KiB; the modem's 250 with up to 4,096), every reply into the account.
+        /// </summary>
+        [Fact]
+        public void WholeConfigurationIsReadIntoTheAccount()
+        {
+            Account accnt = new Account("FORCE___________STD_____010100EN");
+            ParamInfoList prminflst = accnt.PrmInfLst;
+
+            foreach (int[] iSizes in new[] { new[] { 1000, 65536 }, new[] { 250, 4096 } })
+            {
+                List<byte[]> lstRequest = new List<byte[]>();
+                int ind = 0;
+                byte n = 1;
+                byte[] bRequest;
+                while (0 < (bRequest = prminflst.ForceComRequestRange(null, ref ind, ref n, iSizes[1], (4 * (iSizes[0] - 94)) / 5)).Length)
+                {
+                    // the panel answers each entry with a value made of its identifier and order
+                    byte[] bResponse = new byte[0];
+                    for (int i = 0; i < bRequest.Length; i += 8)
+                    {
+                        ParamInfo pi = prminflst.GetParamInfo(BitConverter.ToUInt16(bRequest, i));
+                        for (byte bOrder = bRequest[i + 4]; bOrder <= bRequest[i + 6]; bOrder++)
+                        {
+                            bResponse = bResponse.Concat(Record(pi, bOrder, Value(pi, bOrder))).ToArray();
+                        }
+                    }
+                    LoopbackPanel.Answer("config" + lstRequest.Count, bRequest, bResponse);
+                    lstRequest.Add(bRequest);
+                }
+
+                byte[] pr = new byte[65536];
+                int o = 0;
+                InSession(dwId =>
+                {
+                    byte[] pr1 = new byte[65536];
+                    uint ui32Ln1 = 0;
+                    foreach (byte[] bPart in lstRequest)
+                    {
+                        Assert.True(bPart.Length <= (4 * (iSizes[0] - 94)) / 5);
+                        Buffer.BlockCopy(bPart, 0, pr1, 0, bPart.Length);
+                        Assert.True(ForceComManager.ReadChannel(dwId, pr1, (uint)bPart.Length, (byte)DataType.Record, ref ui32Ln1, null, null), ForceComManager.GetLastResultText(dwId));
+                        Assert.InRange((int)ui32Ln1, 1, iSizes[1]);
+                        Buffer.BlockCopy(pr1, 0, pr, o, (int)ui32Ln1);
+                        o += (int)ui32Ln1;
+                    }
+                }, (ushort)iSizes[0]);
+
+                List<AccountParameter> lstAccntParam;
+                Assert.Equal(string.Empty, Account.AccntParamListFromForceComRecord(pr.Take(o).ToArray(), prminflst, null, out lstAccntParam));
+                foreach (ParamInfo pi in prminflst.PrmInfoList)
+                {
+                    byte[] bExpected = Enumerable.Range(1, Math.Max(1, (int)pi.Order)).SelectMany(i => Value(pi, (byte)i)).ToArray();
+                    Assert.Equal(bExpected, lstAccntParam.Find(x => x.Identifier == pi.Identifier).Data);
+                }
+            }
+        }
+
+        private static byte[] Value(ParamInfo pi, byte bOrder)
+        {
+            return Enumerable.Range(0, pi.Length).Select(i => (byte)(pi.Identifier + bOrder + i)).ToArray();
+        }
+
         [Fact]
         public void AutoConfigReadsThePanelsAccounts()
         {
@@ -193,6 +283,7 @@ namespace ForceCom.Tests
             LoopbackPanel.Answer("account", new byte[] { (byte)piAccount.Identifier, (byte)(piAccount.Identifier >> 8), (byte)piAccount.Identifier, (byte)(piAccount.Identifier >> 8), 1, 0, 1, 0 },
                 Record(piAccount, 1, new byte[] { 0x2B, 0x1A, 0, 0 }));
             string strInfo = Path.Combine(LoopbackPanel.Folder, "ACCNTINFO", "Accnt-#00001A2B-Info.xml");
+            string strWrite = LoopbackPanel.Fresh("LoopBackForceCom.write");
             File.Delete(strInfo);
             AUTOCONFIG autocfg = new AUTOCONFIG();
             Buffer.BlockCopy(Encoding.ASCII.GetBytes("1234"), 0, autocfg.szRemoteCode, 0, 4);
@@ -220,6 +311,9 @@ namespace ForceCom.Tests
 
             Assert.Equal(0x1A2Bu, dwAccnt[0]);
             Assert.Contains("<SystemName>Office</SystemName>", File.ReadAllText(strInfo));
+            // the last parameter written to the panel: the cellular link's key, for the master installer's channel 1
+            byte[] bKeyRecord = Record(prminflst.GetParamInfo("GPRS-IP Encryption Key"), 1, bKey);
+            Assert.Equal(bKeyRecord, LoopbackPanel.ReadWhenWritten(strWrite, bKeyRecord.Length));
         }
 
         [Fact]

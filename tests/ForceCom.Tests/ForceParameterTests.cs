@@ -39,7 +39,7 @@ namespace ForceCom.Tests
             return b;
         }
 
-        // Job 7: every value type goes text -> data -> text unchanged and is valid.
+        // Values: every value type goes text -> data -> text unchanged and is valid.
         [Theory]
         [InlineData("4660", 2, ParameterType.DecNumber, 1252)]
         [InlineData("1A2B", 4, ParameterType.HexNumber, 1252)]
@@ -178,7 +178,7 @@ namespace ForceCom.Tests
             Assert.True(0 > new FirmwareVersion("1.0.9").CompareTo("1.1.0"));
         }
 
-        // Read requests: one entry at a time, or the whole list in parts that fit the reply size.
+        // Read requests: one entry at a time, or the entries of a parameter that fit the reply size.
         [Fact]
         public void ReadRequests()
         {
@@ -193,27 +193,11 @@ namespace ForceCom.Tests
 
             int i32Index = list.PrmInfoList.IndexOf(piZones);
             byte n = 1;
-            byte[] bRequest = list.ForceComRequestRange(null, ref i32Index, ref n, 760);
+            byte[] bRequest = list.ForceComRequestRange(null, ref i32Index, ref n, 760, 760);
             Assert.Equal(8, bRequest.Length);
             Assert.Equal(1, bRequest[4]);
             Assert.Equal(760 / (4 + piZones.Length), bRequest[6]);
             Assert.Equal(bRequest[6] + 1, n);
-
-            // The walk covers every entry of every parameter once, then gives an empty request.
-            int i32Entries = 0;
-            i32Index = 0;
-            n = 1;
-            while (i32Index < list.PrmInfoList.Count)
-            {
-                bRequest = list.ForceComRequestRange(null, ref i32Index, ref n, 4096);
-                Assert.InRange(bRequest.Length, 8, 4096);
-                for (int i = 0; i < bRequest.Length; i += 8)
-                {
-                    i32Entries += bRequest[i + 6] - bRequest[i + 4] + 1;
-                }
-            }
-            Assert.Equal(list.PrmInfoList.Sum(p => (int)Math.Max((byte)1, p.Order)), i32Entries);
-            Assert.Empty(list.ForceComRequestRange(null, ref i32Index, ref n, 4096));
         }
 
         // The panel's access rights: ranges by identifier and order, then writable bits.

@@ -40,8 +40,8 @@ namespace ForceCom.Tests
             Buffer.BlockCopy(bRequest, 0, bBuffer, 0, bRequest.Length);
             Assert.True(ForceComManager.ReadChannel(dwId, bBuffer, (uint)bRequest.Length, (byte)DataType.Record, ref dwRead, null, null), ForceComManager.GetLastResultText(dwId));
             Assert.Equal(bRecord, bBuffer.Take((int)dwRead).ToArray());
-            ForceComManager.DisconnectChannel(dwId);
-            Assert.True(LoopbackPanel.WaitFor(() => !ForceComManager.IsChannelInSession(dwId)));
+            Assert.True(ForceComManager.DisconnectChannel(dwId), ForceComManager.GetLastResultText(dwId));
+            Assert.False(ForceComManager.IsChannelInSession(dwId));
         }
 
         private static string PtyPath()
@@ -96,8 +96,8 @@ namespace ForceCom.Tests
             using (LoopbackPanel panel = LoopbackPanel.Net(strCode, out i32Port))
             using (ModemStandIn modem = new ModemStandIn(strPty, new Dictionary<string, string> { { strNumber, "127.0.0.1:" + i32Port } }))
             {
-                // the init string follows ATZ0 and ATE0V1X0: no auto-answer, DTR and carrier as usual
-                uint dwId = Client(ChannelType.MODEM, strPty + strSerial, "S0=0&C1&D2");
+                // the init string follows ATZ0 and ATE0V1X0: the program's default (LocalSettings.DefaultModemInit)
+                uint dwId = Client(ChannelType.MODEM, strPty + strSerial, "&K0S10=255B1+MS=B103,0,300,300,300,300");
                 try
                 {
                     steps(modem, dwId, "127.0.0.1:" + i32Port);

@@ -1202,11 +1202,19 @@ namespace ForceCom
                         return false;
                     case LastResult.TransactionAborted:
                     case LastResult.SessionStopped:
-                        return ((ChnnlState == csWait1) || (ChnnlState == csWait2));
                     case LastResult.ConnectionTerminated:
                     case LastResult.ConnectionLost:
                     case LastResult.Disconnected:
-                        return ((ChnnlState == csWait1) || (ChnnlState == csWait2));
+                        // the handler sets these before the state change that it queues: wait for the state to settle
+                        if ((ChnnlState == csWait1) || (ChnnlState == csWait2))
+                        {
+                            return true;
+                        }
+                        if ((ChnnlState != ChannelState.Ready) && (ChnnlState != ChannelState.WaitSession) && (ChnnlState != ChannelState.Session))
+                        {
+                            break;
+                        }
+                        return false;
                     case LastResult.Timeout:
                         if (wRetryCounter != 0)
                         {

@@ -83,7 +83,7 @@ namespace ForceCom
 
         public static Byte[] ToASCII(this DateTime dttm, String strFormat)
         {
-            return Encoding.ASCII.GetBytes(dttm.ToString(strFormat));
+            return Encoding.ASCII.GetBytes(dttm.ToString(strFormat, CultureInfo.InvariantCulture));
         }
 
         public static DateTime ToBinary(this DateTime dttm, Byte[] bASCII, UInt16 wIndex, String strFormat)

@@ -84,22 +84,23 @@ namespace ForceParameter
 
         /// <summary>
         /// Builds the read operations of the next part of the list, from parameter i32Index and its
-        /// entry bOrder on, so that neither the request nor the reply exceeds i32MaxLength. i32Index
-        /// and bOrder come back pointing at the first entry not asked for.
+        /// entry bOrder on, so that the request stays within i32MaxRequest and the reply within
+        /// i32MaxLength. i32Index and bOrder come back pointing at the first entry not asked for.
         /// </summary>
         /// <param name="athntinf">The authentication of the session, null for no access check</param>
         /// <param name="i32Index">The index in PrmInfoList</param>
         /// <param name="bOrder">The first entry of that parameter</param>
-        /// <param name="i32MaxLength">The largest request or reply</param>
+        /// <param name="i32MaxLength">The largest reply</param>
+        /// <param name="i32MaxRequest">The largest request, what the channel takes</param>
         /// <returns>the request, empty when the list is done</returns>
-        public Byte[] ForceComRequestRange(AuthenticationInfo athntinf, ref int i32Index, ref Byte bOrder, int i32MaxLength)
+        public Byte[] ForceComRequestRange(AuthenticationInfo athntinf, ref int i32Index, ref Byte bOrder, int i32MaxLength, int i32MaxRequest)
         {
             int i32Offset = 0;
             int i32Reply = 0;
             int i32Entry = 0;
             int i32Count = 0;
             int i32Fit = 0;
-            Byte[] bRequest = new Byte[Math.Max(0, i32MaxLength)];
+            Byte[] bRequest = new Byte[Math.Max(0, i32MaxRequest)];
             ParamInfo PrmInf = null;
 
             while ((i32Index < this.PrmInfoList.Count) && ((i32Offset + Parameter.wOperationSize) <= bRequest.Length))
