@@ -14,7 +14,7 @@ namespace ForceManager
         private bool blResult = false;
 
         /// <summary>
-        /// Set by the PSTN Connect button: the caller then dials the number (ConnectMode ORIGIN)
+        /// Set by a Connect button (PSTN, cloud, local): the caller then connects (ConnectMode ORIGIN)
         /// instead of waiting for the panel's call.
         /// </summary>
         private bool blDial = false;
@@ -64,8 +64,8 @@ namespace ForceManager
         /// Shows the connect field (strGrdConnectField names its label resource) with its value and the
         /// button row named strGrdConnect: "grdConnectWaitConnect" (PSTN: dial or wait for the call),
         /// "grdWaitConnect" (network) or "grdConnect" (cloud, local). blIsPstnWaitConnect comes back
-        /// true when the PSTN Connect button was pressed, which Main.2.xaml.cs reads as "dial the
-        /// number" (ConnectMode 0, ORIGIN).
+        /// true when a Connect button was pressed, which Main.2.xaml.cs reads as "connect"
+        /// (ConnectMode 0, ORIGIN), and false for Wait Connect (ConnectMode 1, ANSWER).
         /// </summary>
         public static bool ShowConnect(Window winOwner, string strTitle, string strGrdConnect, string strGrdConnectField, string strGrdConnectFieldValue,
             bool blUsePstnPassword, out bool blIsPstnWaitConnect, out string strRemoteAddress, out string strPassword)

@@ -250,8 +250,8 @@ namespace ForceManager
 
                 // Display operation message
                 strMessage = string.Format("{0}: {1}", (Application.Current as App).FindStringResource(strGrdConnectField), strRemoteAddress);
-                // Connect mode 0 is used when the PSTN wait-connect option was chosen and 1
-                // otherwise; every non-PSTN channel always passes 1.
+                // Connect mode 0 (ORIGIN) when a Connect button was chosen (PSTN dials, cloud and
+                // local connect) and 1 (ANSWER) for Wait Connect (PSTN, network).
                 bConnectMode = (byte)(blIsPstnWaitConnect ? 0 : 1);
 
                 #region // Thread

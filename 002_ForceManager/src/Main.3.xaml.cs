@@ -779,7 +779,7 @@ namespace ForceManager
         #region " Overridable Handlers "
 
         /// <summary>
-        /// Decides whether a parameter cell may be changed. Read-only, Text and Status cells and
+        /// Decides whether a parameter cell may be changed. Read-only, Empty and Status cells and
         /// identifier 0 are never editable. With no account or no authentication info loaded, every
         /// other cell is editable. Otherwise the parameter must exist in the account's list and
         /// grant write permission for the current authentication.
@@ -788,7 +788,7 @@ namespace ForceManager
         {
             ParamInfo       prmnf                   = null;
 
-            if (cllmtdt.IsReadOnly || CellViewType.Text == cllmtdt.Type || CellViewType.Status == cllmtdt.Type || 0 == cllmtdt.Identifier)
+            if (cllmtdt.IsReadOnly || CellViewType.Empty == cllmtdt.Type || CellViewType.Status == cllmtdt.Type || 0 == cllmtdt.Identifier)
             {
                 return false;
             }

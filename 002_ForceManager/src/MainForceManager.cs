@@ -428,6 +428,7 @@ namespace ForceManager {
             if (0 == strMsg.Length) {
                 if (-1 != AccntForceManager.AccntInfo.i32CurrentUserIndex) {
                     strMsg = (Application.Current as App).FindStringResource("AccountOpenedByAnotherUser");
+                    AccntForceManager = null;
                 } else {
                     AccntForceManager.AccntInfo.i32CurrentUserIndex = (Application.Current as App).UserForceManager.i32Index;
                     AccntForceManager.AccntInfo.dtAccessedDateTime = DateTime.Now;

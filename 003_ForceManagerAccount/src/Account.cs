@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Xml.Serialization;
@@ -384,7 +385,15 @@ namespace ForceManagerAccount
 
             foreach (ParamInfo prminf in prminflst.PrmInfoList)
             {
-                lstAccntParam.Add(new AccountParameter() { Identifier = prminf.Identifier, Data = new byte[prminf.Length * Math.Max(1, (int)prminf.Order)] });
+                byte[] bData = new byte[prminf.Length * Math.Max(1, (int)prminf.Order)];
+
+                // Phone numbers and BCD numbers (codes) end at an F nibble: their empty value is 0xFF.
+                if (ParameterType.PhoneNumber == prminf.Type || ParameterType.BCDNumber == prminf.Type)
+                {
+                    bData = Enumerable.Repeat((byte)0xFF, bData.Length).ToArray();
+                }
+
+                lstAccntParam.Add(new AccountParameter() { Identifier = prminf.Identifier, Data = bData });
             }
         }
 

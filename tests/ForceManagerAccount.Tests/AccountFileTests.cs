@@ -157,6 +157,25 @@ namespace ForceManagerAccount.Tests
             Assert.Equal(0, accnt3.AccntInfo.i32Index);
         }
 
+        // Phone numbers and codes end at an F nibble: typed values read back as typed, a new account's as empty.
+        [Fact]
+        public void PhoneNumbersAndCodes_ReadBackAsTyped_EmptyWhenNew()
+        {
+            Account accnt = NewAccount("Ann", "Lee");
+            ParamInfo piPhone = accnt.PrmInfLst.PrmInfoList.First(x => ParameterType.PhoneNumber == x.Type);
+            ParamInfo piCode = accnt.PrmInfLst.GetParamInfo(Parameter.UserCodesParamName);
+            AccountParameter apPhone = accnt.GetAccountParameter(piPhone.Identifier);
+            AccountParameter apCode = accnt.GetAccountParameter(piCode.Identifier);
+
+            Assert.Equal(string.Empty, apPhone.ToString(1, piPhone, 1252, null));
+            Assert.Equal(string.Empty, apCode.ToString(2, piCode, 1252, null));
+
+            Assert.True(apPhone.FromString("0312345678", 1, piPhone, 1252, null));
+            Assert.True(apCode.FromString("1234", 2, piCode, 1252, null));
+            Assert.Equal("0312345678", apPhone.ToString(1, piPhone, 1252, null));
+            Assert.Equal("1234", apCode.ToString(2, piCode, 1252, null));
+        }
+
         [Fact]
         public void PanelData_RecordsFillAndUpdateTheList()
         {

@@ -78,7 +78,11 @@ namespace ForceParameter
                 this.Data = bData;
             }
 
-            Array.Clear(this.Data, i32Index, PrmInfo.Length);
+            // Phone numbers and BCD numbers (codes) end at an F nibble: their empty value is 0xFF.
+            for (int i = i32Index; i < i32Index + PrmInfo.Length; i++)
+            {
+                this.Data[i] = ((ParameterType.PhoneNumber == PrmInfo.Type) || (ParameterType.BCDNumber == PrmInfo.Type)) ? (Byte)0xFF : (Byte)0x00;
+            }
             Buffer.BlockCopy(bValue, 0, this.Data, i32Index, Math.Min(bValue.Length, PrmInfo.Length));
 
             return true;
