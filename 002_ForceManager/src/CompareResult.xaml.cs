@@ -34,5 +34,16 @@ namespace ForceManager
         {
             Close();
         }
+
+        /// <summary>
+        /// One grid row: a parameter entry and its value in the open account and in the other one. Each public
+        /// property becomes a column when the grid generates columns automatically.
+        /// </summary>
+        public sealed class ParamResult
+        {
+            public string Parameter { get; set; }
+            public string ThisAccount { get; set; }
+            public string OtherAccount { get; set; }
+        }
     }
 }

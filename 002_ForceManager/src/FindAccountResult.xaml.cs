@@ -47,20 +47,6 @@ namespace ForceManager
             Close();
         }
 
-        private void grdFindAccountResult_Initialized(object sender, EventArgs e)
-        {
-            AccountResult _AccountResult = new AccountResult();
-
-            _AccountResult.Name = "Jane Sample";
-            _AccountResult.City = "Sampletown";
-
-            AccountResultList.Add(_AccountResult);
-
-            _AccountResult.Color = "{StaticResource WhiteGrayColor}";
-
-            AccountResultList.Add(_AccountResult);
-        }
-
         /// <summary>
         /// One grid row. Each public property becomes a column when the grid generates columns
         /// automatically.

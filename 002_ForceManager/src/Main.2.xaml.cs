@@ -372,12 +372,55 @@ namespace ForceManager
             bttn.IsDefault = true;
             if (true == Compare.ShowCompare(this, out iIndx))
             {
+                CompareResult cmprrslt = null;
+                ForceManagerAccount.Account accntOther = null;
+                System.Collections.Generic.List<CompareResult.ParamResult> lstParamResult = new System.Collections.Generic.List<CompareResult.ParamResult>();
+
                 Mouse.OverrideCursor = Cursors.Wait;
-                // The wait cursor is cleared at once and strError is never assigned here, so no
-                // compare error message is shown.
+                try
+                {
+                    accntOther = ForceManagerAccount.Account.Read(iIndx, (Application.Current as App).UserForceManager, (Application.Current as App).LocalSttngsForceManager.GetAccountFileName());
+                    if (null == accntOther)
+                    {
+                        strError = (Application.Current as App).FindStringResource("InvalidFile");
+                    }
+                    else
+                    {
+                        // Every entry of every parameter whose value differs from the open account's
+                        ViewToData();
+                        foreach (ForceParameter.AccountParameter accntprm in AccntForceManager.ParamList)
+                        {
+                            ForceParameter.ParamInfo prminf = AccntForceManager.PrmInfLst.GetParamInfo(accntprm.Identifier);
+                            ForceParameter.AccountParameter accntprmOther = accntOther.GetAccountParameter(accntprm.Identifier);
+
+                            for (int i = 1; (null != prminf) && (i <= Math.Max(1, (int)prminf.Order)); i++)
+                            {
+                                string strValue = accntprm.ToString((byte)i, prminf, ForceParameter.VersionLine.CodePage(AccntForceManager.AccntInfo.strVersionLine), null);
+                                string strOtherValue = (null == accntprmOther) ? string.Empty : accntprmOther.ToString((byte)i, prminf, ForceParameter.VersionLine.CodePage(accntOther.AccntInfo.strVersionLine), null);
+
+                                if (!string.Equals(strValue, strOtherValue))
+                                {
+                                    lstParamResult.Add(new CompareResult.ParamResult() { Parameter = (1 < prminf.Order) ? (prminf.Name + " " + i) : prminf.Name, ThisAccount = strValue, OtherAccount = strOtherValue });
+                                }
+                            }
+                        }
+                    }
+                }
+                catch (Exception exc)
+                {
+                    strError = exc.Message;
+                }
                 Mouse.OverrideCursor = null;
 
                 if (0 < strError.Length) { Message.ShowMessage(this, (Application.Current as App).FindStringResource("Compare"), strError, MessageBoxButton.OK); }
+                else
+                {
+                    // Shown over the main window, the two accounts' values side by side
+                    cmprrslt = new CompareResult() { Owner = this, WindowStartupLocation = WindowStartupLocation.CenterOwner, Width = ActualWidth, Height = ActualHeight };
+                    cmprrslt.grdCompareAccount.AutoGeneratingColumn += (s, ev) => ev.Column.Header = (Application.Current as App).FindStringResource(ev.PropertyName);
+                    cmprrslt.grdCompareAccount.ItemsSource = lstParamResult;
+                    cmprrslt.ShowDialog();
+                }
             }
             bttn.IsDefault = false;
         }

@@ -23,8 +23,8 @@ namespace ForceManager
 		private bool blOperationCancelled = false;
 
 		/// <summary>
-		/// Hangs up and closes the channel, then shows the window as offline. Returns the resource
-		/// key of what went wrong, empty when nothing did or there was no channel.
+		/// Hangs up and closes the channel, then shows the window as offline. Returns the text of
+		/// what went wrong (its callers show it as it is), empty when nothing did or there was no channel.
 		/// </summary>
 		private string DisconnectAndCloseChannel()
 		{
@@ -71,7 +71,7 @@ namespace ForceManager
 				bttnCloudIsEnabled();
 			} ) );
 
-			return ( str );
+			return ( ( Application.Current as App ).FindStringResource( str ) );
 		}
 
 		/// <summary>

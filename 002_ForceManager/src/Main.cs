@@ -451,14 +451,15 @@ namespace ForceManager
                         disposition.Size = new FileInfo(strFileName).Length;
                         MsgMsg.Attachments.Add(AttchmntFile);
                         MsgMsg.Subject = Path.GetFileNameWithoutExtension(strFileName);
+                        // The mail server comes from the program's configuration file (appSettings), these values as defaults.
                         using (SmtpClient ClntSmtp = new SmtpClient()
                         {
-                            Host = "smtp.012.net.il",
-                            Port = 25,
+                            Host = System.Configuration.ConfigurationManager.AppSettings["SmtpHost"] ?? "smtp.012.net.il",
+                            Port = Int32.Parse(System.Configuration.ConfigurationManager.AppSettings["SmtpPort"] ?? "25"),
                             EnableSsl = false,
                             DeliveryMethod = SmtpDeliveryMethod.Network,
                             UseDefaultCredentials = false,
-                            Credentials = new NetworkCredential("SMTP_USER_PLACEHOLDER", "SMTP_PASSWORD_PLACEHOLDER"),
+                            Credentials = new NetworkCredential(System.Configuration.ConfigurationManager.AppSettings["SmtpUser"] ?? "SMTP_USER_PLACEHOLDER", System.Configuration.ConfigurationManager.AppSettings["SmtpPassword"] ?? "SMTP_PASSWORD_PLACEHOLDER"),
                             Timeout = 30000
                         })
                         {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
@@ -490,6 +491,85 @@ namespace ForceManager
 
         private void bttnSearch_Click(object sender, RoutedEventArgs e)
         {
+            string strText = txtSearch.Text.Trim();
+            string strError = string.Empty;
+            bool blAccountInfoList = tbiAccounts.IsSelected;
+            int i32Filter = blAccountInfoList ? i32FilterSearchAccountInfoList : i32FilterSearchAccount;
+            FindAccountResult fndaccntrslt = null;
+            Account accnt = null;
+            System.Collections.Generic.List<FindAccountResult.AccountResult> lstAccountResult = new System.Collections.Generic.List<FindAccountResult.AccountResult>();
+
+            // Bit 0 of the filter is "All"; bit i is the i-th scope of the list in bttnSearchFilter_Click.
+            bool Holds(int i32Scope, System.Collections.Generic.IEnumerable<string> strValues)
+            {
+                return ((0 != (i32Filter & 1)) || (0 != (i32Filter & (1 << i32Scope)))) && strValues.Any(str => (null != str) && (-1 < str.IndexOf(strText, StringComparison.OrdinalIgnoreCase)));
+            }
+
+            // The values of the account's configuration parameters, or of its status ones
+            System.Collections.Generic.IEnumerable<string> Values(bool blConfig)
+            {
+                foreach (AccountParameter accntprm in accnt.ParamList)
+                {
+                    ParamInfo prminf = accnt.PrmInfLst.GetParamInfo(accntprm.Identifier);
+
+                    for (int i = 1; (null != prminf) && (blConfig == prminf.Attributes.HasFlag(ParameterAttributes.Config)) && (i <= Math.Max(1, (int)prminf.Order)); i++)
+                    {
+                        yield return accntprm.ToString((byte)i, prminf, VersionLine.CodePage(accnt.AccntInfo.strVersionLine), null);
+                    }
+                }
+            }
+
+            // The box shows its hint (its Tag) while it is empty.
+            if ((0 == strText.Length) || string.Equals(strText, txtSearch.Tag as string))
+            {
+                Message.ShowMessage(this, (Application.Current as App).FindStringResource("Search"), (Application.Current as App).FindStringResource("SearchTextIsEmpty"), MessageBoxButton.OK);
+                return;
+            }
+
+            Mouse.OverrideCursor = Cursors.Wait;
+            try
+            {
+                foreach (AccountInfo accntinf in AccountInfoCollection)
+                {
+                    if (blAccountInfoList)
+                    {
+                        if (!Holds(1, new[] { accntinf.strFirstName, accntinf.strLastName }) && !Holds(2, new[] { accntinf.strCompany })
+                            && !Holds(3, new[] { accntinf.strAddress, accntinf.strCity, accntinf.strState, accntinf.strCountry })
+                            && !Holds(4, new[] { accntinf.strPhone1, accntinf.strPhone2, accntinf.strPhone3, accntinf.strRemotePhone }))
+                        {
+                            continue;
+                        }
+                    }
+                    else
+                    {
+                        accnt = Account.Read(accntinf.i32Index, (Application.Current as App).UserForceManager, (Application.Current as App).LocalSttngsForceManager.GetAccountFileName());
+                        if ((null == accnt) || (!Holds(1, Values(true)) && !Holds(2, accnt.LogList) && !Holds(3, Values(false))))
+                        {
+                            continue;
+                        }
+                    }
+                    lstAccountResult.Add(new FindAccountResult.AccountResult() { Name = accntinf.strFirstName + " " + accntinf.strLastName, City = accntinf.strCity });
+                }
+            }
+            catch (Exception exc)
+            {
+                strError = exc.Message;
+            }
+            Mouse.OverrideCursor = null;
+
+            if ((0 == strError.Length) && (0 == lstAccountResult.Count))
+            {
+                strError = (Application.Current as App).FindStringResource("NothingFound");
+            }
+            if (0 < strError.Length)
+            {
+                Message.ShowMessage(this, (Application.Current as App).FindStringResource("Search"), strError, MessageBoxButton.OK);
+                return;
+            }
+
+            fndaccntrslt = new FindAccountResult() { Owner = this, WindowStartupLocation = WindowStartupLocation.CenterOwner, Width = ActualWidth, Height = ActualHeight };
+            lstAccountResult.ForEach(fndaccntrslt.AccountResultList.Add);
+            fndaccntrslt.ShowDialog();
         }
 
         #endregion Search filter and search
