@@ -350,7 +350,7 @@ namespace ForceCom
 
 				// Counts consecutive set bits from bit 0 of the partition map. For example, 0x7
 				// gives 3, and 0x5 gives 1, because counting stops at the first clear bit.
-				while (0 != ((long)rcv_auth.ui32PartitionMap & (0x00000001 << nParameterGroup))) { nParameterGroup++; }
+				while (0 != ((long)rcv_auth.ui32PartitionMap & (1L << nParameterGroup))) { nParameterGroup++; }
 
 				// 파티션 계정번호는 16 개 이상 구할수 없으므로 최대 값으로 제한
 				nParameterGroup = (PartNumder < nParameterGroup) ? PartNumder : nParameterGroup;
@@ -385,6 +385,10 @@ namespace ForceCom
 				if (config.IsCellularEnable && nPartition < this.dwPartAccnt.Length)
 				{
 					pi_prm = this.PrmInfLst.GetParamInfo("Channel  Partition1 Accounts GPRS");
+					if (null != pi_prm && 0 < nPartition)
+					{
+						pi_prm = this.PrmInfLst.GetParamInfo((ushort)(pi_prm.Identifier + nPartition));
+					}
 
 					for (; nPartition < nParameterGroup; nPartition++)
 					{
