@@ -3,8 +3,8 @@ namespace ForceCom
 	internal static class AutoConfigManager
 	{
 		/// <summary>
-		/// IDs are 1 + the current count, so 0 is never issued and signals failure. A key already
-		/// in use makes Add throw, which is also reported as 0.
+		/// IDs start at 1 + the current count and skip keys in use, so 0 is never issued and signals
+		/// failure.
 		/// </summary>
 		public static uint AddAutoConfig(ref AutoConfig atcfg)
 		{
@@ -18,6 +18,10 @@ namespace ForceCom
 				try
 				{
 					uint ui32 = (uint)(1 + AutoConfigDictionary.Count);
+					while (AutoConfigDictionary.ContainsKey(ui32))
+					{
+						ui32++;
+					}
 
 					AutoConfigDictionary.Add(ui32, atcfg);
 
