@@ -1304,7 +1304,7 @@ namespace ForceCom
                 // extra timeout verif で(スタート)
                 if (i64ExtraTime>0)
                 {
-                    if (i64ExtraTime <= DateTime.Now.Ticks)
+                    if ((i64ExtraTime <= DateTime.Now.Ticks) && (WaitResult.None == WaitRslt))
                     {
                         i64ExtraTime = 0;
                         SetWaitResult(WaitResult.ExtraTimeout, ChnnlState);
@@ -1312,7 +1312,7 @@ namespace ForceCom
                 }
                 // state timeout verif で(スタート)
                 if (i64StateTime>0){
-                    if (i64StateTime <= DateTime.Now.Ticks)
+                    if ((i64StateTime <= DateTime.Now.Ticks) && (WaitResult.None == WaitRslt))
                     {
                         i64StateTime = 0;
                         SetWaitResult(WaitResult.StateTimeout, ChnnlState);
@@ -1320,7 +1320,7 @@ namespace ForceCom
                 }
                 // wait timeout verif で(スタート)
                 if (i64WaitTime>0){
-                    if (i64WaitTime <= DateTime.Now.Ticks)
+                    if ((i64WaitTime <= DateTime.Now.Ticks) && (WaitResult.None == WaitRslt))
                     {
                         i64WaitTime = 0;
                         SetWaitResult(WaitResult.WaitTimeout, ChnnlState);
@@ -1544,6 +1544,14 @@ namespace ForceCom
             catch
             {
                 nIndex = 0;
+            }
+            if (0 >= nIndex)
+            {
+                if (IsChannelInSession())
+                {
+                    SetLastResult(LastResult.ConnectionLost);
+                }
+                return;
             }
             mrevWrite.WaitOne(1000);
             if (0 < nIndex)
@@ -2872,7 +2880,6 @@ namespace ForceCom
                 case ChannelState.AbortTransaction:
                     wOutputDataSize = fcfrm.BuildFrame(FrameType.TRANS_ABORT, null, null, bOutputBuffer, false);
                     i64WaitTime = (DateTime.Now.Ticks + i64WaitTimeoutTick);
-                    i64WaitTime = 0;
                     i64StateTime = 0;
                     i64ExtraTime = 0;
                     if (0 == wRetryCounter)
