@@ -28,7 +28,7 @@ namespace ForceCom
     /// <summary>
     /// The array length comes from wDataSize, and dtdrctn is marshalled as a native-sized integer.
     /// </summary>
-    public delegate void MonitorCompletionRoutine(UInt32 dwChannelId, [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 1)] Byte[] bData, UInt16 wDataSize, [MarshalAs(UnmanagedType.SysInt)] DataDirection dtdrctn);
+    public delegate void MonitorCompletionRoutine(UInt32 dwChannelId, [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 2)] Byte[] bData, UInt16 wDataSize, [MarshalAs(UnmanagedType.SysInt)] DataDirection dtdrctn);
 
     public delegate void ProgressCompletionRoutine(UInt32 dwChannelId, Byte bProgress);
 }
