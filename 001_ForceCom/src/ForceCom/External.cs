@@ -37,6 +37,16 @@ namespace ForceCom
         private AsyncDataTransferParam adtpRead = null;
 
         /// <summary>
+        /// Guards adtpRead between the host thread and the consumer
+        /// </summary>
+        private readonly object oReadLock = new object();
+
+        /// <summary>
+        /// Set once Read has delivered data to the pending read
+        /// </summary>
+        private bool bReadDelivered = false;
+
+        /// <summary>
         /// The external port object
         /// </summary>
         private ExternalPort eport = null;
@@ -87,18 +97,21 @@ namespace ForceCom
         /// <param name="bData">The b data.</param>
         public void Read(byte[] bData)
         {
-            // Check
-            if (adtpRead == null)
-                return;
+            lock (oReadLock)
+            {
+                // Check
+                if ((adtpRead == null) || bReadDelivered)
+                    return;
 
-            // Get the data
-            adtpRead.i32Count = bData.Length;
-            // Copies the whole incoming array at the stored offset; a chunk longer than the space
-            // left after i32Offset in the pending buffer makes BlockCopy throw.
-            Buffer.BlockCopy(bData, 0, adtpRead.bBuffer, adtpRead.i32Offset, adtpRead.i32Count);
+                // Get the data
+                adtpRead.i32Count = Math.Min(bData.Length, adtpRead.i32Count);
+                // Copies at most the requested count of the incoming array at the stored offset.
+                Buffer.BlockCopy(bData, 0, adtpRead.bBuffer, adtpRead.i32Offset, adtpRead.i32Count);
+                bReadDelivered = true;
 
-            // Call it back
-            adtpRead.Callback.BeginInvoke(null, null, null);
+                // Call it back
+                adtpRead.Callback.BeginInvoke(null, null, null);
+            }
         }
 
         #region Channel
@@ -158,14 +171,18 @@ namespace ForceCom
                 return (null);
 
             // Store the paramters
-            adtpRead = new AsyncDataTransferParam();
-            // Only one read can be pending; a second BeginRead replaces the first before Read
-            // delivers to it.
-            adtpRead.bBuffer = buffer;
-            adtpRead.i32Offset = offset;
-            adtpRead.i32Count = count;
-            adtpRead.oState = state;
-            adtpRead.Callback = callback;
+            lock (oReadLock)
+            {
+                adtpRead = new AsyncDataTransferParam();
+                // Only one read can be pending; a second BeginRead replaces the first before Read
+                // delivers to it.
+                adtpRead.bBuffer = buffer;
+                adtpRead.i32Offset = offset;
+                adtpRead.i32Count = count;
+                adtpRead.oState = state;
+                adtpRead.Callback = callback;
+                bReadDelivered = false;
+            }
 
             // Null result means no IAsyncResult is tracked; completion comes later when Read
             // invokes the stored callback.
@@ -182,8 +199,14 @@ namespace ForceCom
 
             // Count was set by Read to the bytes delivered, e.g. a 12 byte chunk gives 12;
             // clearing adtpRead afterwards makes a later Read a no-op until the next BeginRead.
-            i32RtnVal = adtpRead.i32Count;
-            adtpRead = null;
+            lock (oReadLock)
+            {
+                if (adtpRead == null)
+                    return (0);
+
+                i32RtnVal = adtpRead.i32Count;
+                adtpRead = null;
+            }
 
             return (i32RtnVal); // Implies Synchronous End Read. Variables used: adtpRead.
         }
