@@ -29,8 +29,8 @@ namespace ForceCom
         public static SortedDictionary<uint, Channel> ChannelDictionary = new SortedDictionary<uint, Channel>();
 
         /// <summary>
-        /// Gives the channel the next ID and also writes that ID into the channel itself. With two
-        /// channels already registered, the new one gets ID 3.
+        /// Gives the channel the next ID and also writes that ID into the channel itself. With
+        /// channels 1 and 2 already registered, the new one gets ID 3.
         /// </summary>
         public static uint AddChannel(ref Channel chnnl)
         {
@@ -40,9 +40,10 @@ namespace ForceCom
 
             lock (oDictionarySync)
             {
-                // IDs run from Count + 1, so the first channel is 1. Add throws if the computed
-                // key is already in the dictionary.
+                // IDs run from Count + 1, skipping any key already in use, so the first channel
+                // is 1.
                 ui32newID = (uint)(1+ChannelDictionary.Count);
+                while (ChannelDictionary.ContainsKey(ui32newID)) ui32newID++;
                 ChannelDictionary.Add(ui32newID, chnnl);
                 chnnl.ui32ChnnlID = ui32newID;
             }
@@ -913,8 +914,17 @@ namespace ForceCom
             CallBack = new ControlCallBack(cntrlcllbck);
             thrd = new Thread(new ThreadStart(() =>
             {
-                CallBack(ui32CntrlID, Operate(strCmdLine));
-                thrd = null;
+                try
+                {
+                    CallBack(ui32CntrlID, Operate(strCmdLine));
+                }
+                catch
+                {
+                }
+                finally
+                {
+                    thrd = null;
+                }
             }));
             thrd.Start();
 
@@ -1082,6 +1092,7 @@ namespace ForceCom
             lock (oDictionarySync)
             {
                 ui32newID = (uint)(1+ControlDictionary.Count);
+                while (ControlDictionary.ContainsKey(ui32newID)) ui32newID++;
                 ControlDictionary.Add(ui32newID, cntrl);
                 cntrl.ui32CntrlID = ui32newID;
             }
