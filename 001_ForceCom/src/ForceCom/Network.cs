@@ -229,11 +229,11 @@ namespace ForceCom
 
         /// <summary>
         /// Poll with SelectRead, waiting 100 µs, is true when the peer has closed and also when
-        /// unread data is waiting. Either case makes this return false.
+        /// unread data is waiting. Only a readable socket with no bytes available makes this return false.
         /// </summary>
         protected override Boolean IsConnected()
         {
-            return sckt.Connected && !(sckt.Poll(100, SelectMode.SelectRead));
+            return sckt.Connected && !(sckt.Poll(100, SelectMode.SelectRead) && sckt.Available == 0);
         }
 
         /// <summary>
