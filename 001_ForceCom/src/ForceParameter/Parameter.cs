@@ -404,20 +404,20 @@ namespace ForceParameter
                             // then turned back into bytes, so an odd trailing byte is never
                             // decoded.
                             usTemp = new UInt16[(int)bPrmLength / 2];
-                            Buffer.BlockCopy(bData, i32Index, usTemp, 0, bPrmLength);
+                            Buffer.BlockCopy(bData, i32Index, usTemp, 0, usTemp.Length * 2);
                             i32TempIndex = Array.IndexOf(usTemp, (UInt16)0, 0, usTemp.Length);
                             usTemp = null;
-                            i32TempIndex = (-1 == i32TempIndex) ? bPrmLength : i32TempIndex * 2;
+                            i32TempIndex = (-1 == i32TempIndex) ? (bPrmLength - (bPrmLength % 2)) : i32TempIndex * 2;
                             break;
 
                         case 12000:
                             // UTF-32 text ends at the first zero 32-bit unit. The rest is handled
                             // as for UTF-16, with 4 bytes per unit.
                             uiTemp = new UInt32[(int)bPrmLength / 4];
-                            Buffer.BlockCopy(bData, i32Index, uiTemp, 0, bPrmLength);
+                            Buffer.BlockCopy(bData, i32Index, uiTemp, 0, uiTemp.Length * 4);
                             i32TempIndex = Array.IndexOf(uiTemp, (UInt32)0, 0, uiTemp.Length);
                             uiTemp = null;
-                            i32TempIndex = (-1 == i32TempIndex) ? bPrmLength : i32TempIndex * 4;
+                            i32TempIndex = (-1 == i32TempIndex) ? (bPrmLength - (bPrmLength % 4)) : i32TempIndex * 4;
                             break;
 
                         default:
@@ -891,7 +891,7 @@ namespace ForceParameter
                     strTemp = String.Format("{0} ", ParameterType.Bit);
                     // The expected form is "Bit N = V", as made by DataToString. The search for
                     // '=' starts after the "Bit " prefix.
-                    i32Index = strParam.IndexOf("=", strTemp.Length, strParam.Length - strTemp.Length);
+                    i32Index = strParam.StartsWith(strTemp) ? strParam.IndexOf("=", strTemp.Length) : -1;
 
                     // The number is taken up to the space before '=', so "Bit 5 = 1" parses 5.
                     if ((-1 == i32Index) || !(strParam.StartsWith(strTemp)) || !(Byte.TryParse(strParam.Substring(strTemp.Length, i32Index - strTemp.Length - 1), out bSelector)))
@@ -903,7 +903,7 @@ namespace ForceParameter
 
                     // The value is the character two places after '=', past the space. Anything
                     // other than '1' leaves the top bit clear.
-                    if ('1' == strParam.ToCharArray()[i32Index + 2])
+                    if ((i32Index + 2 < strParam.Length) && ('1' == strParam.ToCharArray()[i32Index + 2]))
                     {
                         // The top bit carries the value and the low 7 bits carry the bit number,
                         // the reverse of DataToString.
@@ -1204,7 +1204,7 @@ namespace ForceParameter
 
                 case ParameterType.Bit:
                     strTemp = String.Format("{0} ", ParameterType.Bit);
-                    i32Index = strParam.IndexOf("=", strTemp.Length, strParam.Length - strTemp.Length);
+                    i32Index = strParam.StartsWith(strTemp) ? strParam.IndexOf("=", strTemp.Length) : -1;
 
                     // Only the "Bit N" part is checked. The value after '=' is not checked.
                     if ((-1 == i32Index) || !(strParam.StartsWith(strTemp)) || !(Byte.TryParse(strParam.Substring(strTemp.Length, i32Index - strTemp.Length - 1), out bTemp)))
