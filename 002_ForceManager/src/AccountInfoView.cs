@@ -304,9 +304,11 @@ namespace ForceManager
                 // The exact format is tried first, then anything the culture's general parser
                 // accepts. A two-digit year is placed in a century by the culture's calendar. On
                 // success the change is raised even if the date is the same.
-                if(DateTime.TryParseExact(value, "dd/MM/yy", CultureInfo.CurrentCulture, DateTimeStyles.None, out dtInstallDate)
-                    || DateTime.TryParse(value, out dtInstallDate))
+                DateTime dtParsed;
+                if(DateTime.TryParseExact(value, "dd/MM/yy", CultureInfo.CurrentCulture, DateTimeStyles.None, out dtParsed)
+                    || DateTime.TryParse(value, out dtParsed))
                 {
+                    dtInstallDate = dtParsed;
                     NotifyPropertyChanged("InstallDate");
                 }
             }
@@ -616,6 +618,7 @@ namespace ForceManager
                 && accntinf.strEMail1.Equals(EMail1)
                 && accntinf.strEMail2.Equals(EMail2)
                 && accntinf.strType.Equals(Type)
+                && accntinf.dtInstallDate.ToString("dd/MM/yy").Equals(InstallDate)
                 && accntinf.strCustomField1.Equals(CustomField1)
                 && accntinf.strCustomField2.Equals(CustomField2)
                 && accntinf.strCustomField3.Equals(CustomField3)
