@@ -402,13 +402,14 @@ namespace ForceManager
         public bool Equal(LocalSettings lclsttngs)
         {
             // The stored strings must be non-null because Equals is called on them. An empty
-            // stored AccountFile or ModemInit matches only when the view holds the default,
+            // stored AccountFile, Language or ModemInit matches only when the view holds the default,
             // mirroring Get.
             if (lclsttngs.LocalPortSettings.Equals(LocalPortSettings)
                 && lclsttngs.ModemName.Equals(ModemName)
                 && lclsttngs.ModemPortSettings.Equals(ModemPortSettings)
                 && (lclsttngs.NetworkAnswerPort == NetworkAnswerPort)
-                && lclsttngs.Language.Equals(Language)
+                && ((String.IsNullOrEmpty(lclsttngs.Language) && "English".Equals(Language))
+                    || (!String.IsNullOrEmpty(lclsttngs.Language) && lclsttngs.Language.Equals(Language)))
                 && ((String.IsNullOrEmpty(lclsttngs.AccountFile) && "ForceManager.accnt".Equals(AccountFile)) 
                     || (!String.IsNullOrEmpty(lclsttngs.AccountFile) && lclsttngs.AccountFile.Equals(AccountFile)))
                 && ((String.IsNullOrEmpty(lclsttngs.ModemInit) && "&K0S10=255B1+MS=B103,0,300,300,300,300".Equals(ModemInit)) 
