@@ -372,7 +372,15 @@ namespace ForceManager
 			// old sheets remain.
 			if (File.Exists(strXLSXFileName))
 			{
-				File.Delete(strXLSXFileName);
+				try
+				{
+					File.Delete(strXLSXFileName);
+				}
+				catch (Exception ex)
+				{
+					Message.ShowMessage(this, "XLSX File From Data View", ex.Message, MessageBoxButton.OK);
+					return;
+				}
 			}
 
 			Mouse.OverrideCursor = Cursors.Wait;
