@@ -995,6 +995,9 @@ namespace ForceManager
                                     cldmtdt.DefaultValue = ews.Cells[i32Row, i32Col + 5].Value == null ? string.Empty : ews.Cells[i32Row, i32Col + 5].Value.ToString();
                                 }
                             }
+
+                            if (u8First == u8Last)
+                                break;
                         }
                     }
 
