@@ -346,12 +346,12 @@ VOID_2:
 			pr2 = null;
 
 			lstaccntparm = null;
-            ntf = new ForceParameter.FirmwareVersion(ForceParameter.VersionLine.FirmwareVersion(athntinf.strSystemVersion));
 			if (( null == AccntForceManager ) || ( null == AccntForceManagerDataView ) || ( 0 == ui32Chnnl ))
 			{
 				str = "InternalError";
 				goto VOID_2;
 			}
+            ntf = new ForceParameter.FirmwareVersion(ForceParameter.VersionLine.FirmwareVersion(athntinf.strSystemVersion));
 
 			ViewToData();
 
@@ -794,6 +794,8 @@ VOID_2:
 
 			bool					bl;
 
+			bool					blRestore = false;
+
 			ushort					chnghead;
 			ushort					ui16Id;
 
@@ -887,6 +889,8 @@ VOID_2:
 
 						goto VOID_2;
 					}
+
+					blRestore = true;
 
 					Thread.Sleep( 2000 );
 				}
@@ -1047,6 +1051,8 @@ VOID_2:
 					pr[6] = (byte)( 0 );
 					pr[7] = (byte)( 0 );
 
+					blRestore = false;
+
 					if (ui32Chnnl != 0)
 					{
 						bl = ForceCom.ForceComManager.WriteChannel(ui32Chnnl, pr, (uint)(8), (byte)(3), (byte)((int)(cmprsmd)), ref ui32Ln, string.Empty, null);
@@ -1080,6 +1086,13 @@ VOID_2:
 			prmnf = null;
 
 			metadata = null;
+
+			if (( blRestore ) && ( 0 != ui32Chnnl ))
+			{
+				pr = new byte[8] { 64, 3, 255, 255, 255, 255, 0, 0 };
+				ForceCom.ForceComManager.WriteChannel( ui32Chnnl, pr, (uint)(8), (byte)(3), (byte)((int)(cmprsmd)), ref ui32Ln, string.Empty, null );
+				pr = null;
+			}
 
 			return str;
 		}
@@ -1180,6 +1193,8 @@ VOID_2:
 
 					if ( blCancelOperation )
 					{
+						blCancelOperation = false;
+
 						return string.Empty;
 					}
 
