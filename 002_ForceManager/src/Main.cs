@@ -456,7 +456,7 @@ namespace ForceManager
                         {
                             Host = System.Configuration.ConfigurationManager.AppSettings["SmtpHost"] ?? "smtp.012.net.il",
                             Port = Int32.Parse(System.Configuration.ConfigurationManager.AppSettings["SmtpPort"] ?? "25"),
-                            EnableSsl = false,
+                            EnableSsl = Boolean.Parse(System.Configuration.ConfigurationManager.AppSettings["SmtpEnableSsl"] ?? "true"),
                             DeliveryMethod = SmtpDeliveryMethod.Network,
                             UseDefaultCredentials = false,
                             Credentials = new NetworkCredential(System.Configuration.ConfigurationManager.AppSettings["SmtpUser"] ?? "SMTP_USER_PLACEHOLDER", System.Configuration.ConfigurationManager.AppSettings["SmtpPassword"] ?? "SMTP_PASSWORD_PLACEHOLDER"),
