@@ -479,6 +479,7 @@ namespace ForceManager {
                     ForceManagerAccount.Account.Write(AccntForceManager, (Application.Current as App).UserForceManager, (Application.Current as App).LocalSttngsForceManager.GetAccountFileName());
                 } catch (Exception exc) {
                     strMsg = exc.Message;
+                    AccntForceManager.AccntInfo.i32CurrentUserIndex = (Application.Current as App).UserForceManager.i32Index;
                 }
                 if (0 == strMsg.Length) {
                     AccountInfoCollection = new ObservableCollection<ForceManagerAccount.AccountInfo>(ForceManagerAccount.Account.GetAccountInfoList((Application.Current as App).UserForceManager, (Application.Current as App).LocalSttngsForceManager.GetAccountFileName()));
@@ -492,6 +493,9 @@ namespace ForceManager {
                     });
                 }
                 Mouse.OverrideCursor = null;
+                if (0 != strMsg.Length) {
+                    return strMsg;
+                }
             } else {
                 if (-1 != AccntForceManager.AccntInfo.i32Index) {
                     try {
@@ -556,6 +560,9 @@ namespace ForceManager {
                 if (0 != strMsg.Length) {
                     Message.ShowMessage(this, (Application.Current as App).FindStringResource("Open"), strMsg, MessageBoxButton.OK);
                 }
+                if (null != AccntForceManager) {
+                    return;
+                }
             }
             strMsg = OpenAccount();
             if (0 != strMsg.Length) {
@@ -592,6 +599,9 @@ namespace ForceManager {
                         strMsg = CloseAccount(MessageBoxResult.Yes == msgBoxRes);
                         if (0 != strMsg.Length) {
                             Message.ShowMessage(this, (Application.Current as App).FindStringResource("Close"), strMsg, MessageBoxButton.OK);
+                        }
+                        if (null != AccntForceManager) {
+                            return;
                         }
                     }
                     strMsg = OpenAccount();
