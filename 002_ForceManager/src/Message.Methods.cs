@@ -50,9 +50,12 @@ namespace ForceManager
                     // becomes D7, so the virtual key code equals the digit character.
                     cArry[0] = (char)(KeyInterop.VirtualKeyFromKey(Key.D0 + (e.Key - Key.NumPad0)));
                 } else {
-                    // Letter virtual key codes are upper-case ASCII, so letters are always entered
-                    // in upper case.
+                    // Letter virtual key codes are upper-case ASCII, so letters are lowered unless
+                    // exactly one of Shift and Caps Lock is active.
                     cArry[0] = (char)(KeyInterop.VirtualKeyFromKey(e.Key));
+                    if(Key.A <= e.Key && Key.Z >= e.Key && Keyboard.IsKeyToggled(Key.CapsLock) == (ModifierKeys.Shift == (Keyboard.Modifiers & ModifierKeys.Shift))) {
+                        cArry[0] = char.ToLowerInvariant(cArry[0]);
+                    }
                 }
                 this.psswrdEnterPassword.Password = new String(cArry);
                 // PasswordBox has no public caret API; its non-public Select is called via
