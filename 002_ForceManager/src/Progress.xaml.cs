@@ -23,11 +23,12 @@ namespace ForceManager {
         }
 
         /// <summary>
-        /// Escape closes the window without setting blCancel, so the operation is not cancelled.
+        /// Escape hides the window without setting blCancel, so the operation is not cancelled.
+        /// The polling thread still closes it when the owner raises blCloseProgress.
         /// </summary>
         private void Window_KeyUp(object sender, System.Windows.Input.KeyEventArgs e) {
             if (e.Key == Key.Escape) {
-                this.Close();
+                this.Hide();
             }
         }
 
