@@ -72,7 +72,12 @@ namespace ForceManager
                 if (Key.NumPad0 <= e.Key && Key.NumPad9 >= e.Key)
                 { characters[0] = (char)KeyInterop.VirtualKeyFromKey(Key.D0 + (e.Key - Key.NumPad0)); }
                 else
-                { characters[0] = (char)KeyInterop.VirtualKeyFromKey(e.Key); }
+                {
+                    characters[0] = (char)KeyInterop.VirtualKeyFromKey(e.Key);
+                    // Letters are lowercase unless exactly one of Shift and Caps Lock is active.
+                    if ((Key.A <= e.Key && Key.Z >= e.Key) && (((Keyboard.Modifiers & ModifierKeys.Shift) != 0) == Keyboard.IsKeyToggled(Key.CapsLock)))
+                    { characters[0] = char.ToLowerInvariant(characters[0]); }
+                }
                 psswrdEnterPassword.Password = new string(characters);
                 // Select is invoked through reflection because PasswordBox exposes no public caret
                 // control; start 1 and length 0 put the caret after the seeded character.
