@@ -530,6 +530,7 @@ namespace ForceManager
         public string ViewToParam(string strView, string strParam)
         {
             Int32 i32Index;
+            bool bParam;
             char[] charParam;
             string[] strSelectorList = null;
 
@@ -603,6 +604,12 @@ namespace ForceManager
                     if (null == strParam)
                     {
                         return string.Empty;
+                    }
+
+                    // A stored bool literal stays a bool literal.
+                    if (bool.TryParse(strParam, out bParam))
+                    {
+                        return strView.Equals("True") ? true.ToString() : false.ToString();
                     }
 
                     // The bit must exist in the current mask; a flag never widens the string.
