@@ -44,9 +44,9 @@ namespace ForceManager
             }
             set
             {
-                // Any combination of defined flags passes IsDefined only if the enum is marked
-                // with the Flags attribute; otherwise undefined values reset to All.
-                if (Enum.IsDefined(typeof(LogViewFilter), value))
+                // Any combination of defined flags is accepted; values with other bits reset to All.
+                long mask = Enum.GetValues(typeof(LogViewFilter)).Cast<LogViewFilter>().Aggregate(0L, (m, f) => m | Convert.ToInt64(f));
+                if ((Convert.ToInt64(value) & ~mask) == 0)
                 {
                     fltr = value;
                 }
