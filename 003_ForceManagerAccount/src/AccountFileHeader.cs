@@ -69,7 +69,7 @@ namespace ForceManagerAccount
         {
             try
             {
-                using (FileStream fstrm = File.Open(strFile, FileMode.Open, FileAccess.Read, FileShare.None))
+                using (FileStream fstrm = File.Open(strFile, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
                 {
                     return IsFileValid(fstrm);
                 }
@@ -106,7 +106,7 @@ namespace ForceManagerAccount
                 throw;
             }
 
-            if (flhdr.dwVersion < dwCurrentVersion)
+            if (flhdr.dwVersion < dwCurrentVersion && flhdr.gdSignature.Equals(new Guid(strSignature)))
             {
                 Compatibility(flhdr, fstrm);
             }
