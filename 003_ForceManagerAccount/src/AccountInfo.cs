@@ -124,70 +124,70 @@ namespace ForceManagerAccount
             byte[]             bArr = new byte[i32RecordSize];
 
             //  offset  0, size    102
-            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strVersionLine), 0, bArr, i, strVersionLine.Length * 2);
+            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strVersionLine), 0, bArr, i, Math.Min(strVersionLine.Length * 2, 102));
             i += 102;
             //  offset 102, size     64
-            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strFirstName), 0, bArr, i, strFirstName.Length * 2);
+            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strFirstName), 0, bArr, i, Math.Min(strFirstName.Length * 2, 64));
             i += 64;
             //  offset 166, size    64
-            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strLastName), 0, bArr, i, strLastName.Length * 2);
+            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strLastName), 0, bArr, i, Math.Min(strLastName.Length * 2, 64));
             i += 64;
             //  offset 230, size     64
-            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strCompany), 0, bArr, i, strCompany.Length * 2);
+            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strCompany), 0, bArr, i, Math.Min(strCompany.Length * 2, 64));
             i += 64;
             //  offset 294, size    64
-            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strAddress), 0, bArr, i, strAddress.Length * 2);
+            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strAddress), 0, bArr, i, Math.Min(strAddress.Length * 2, 64));
             i += 64;
             //  offset 358, size    64
-            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strCity), 0, bArr, i, strCity.Length * 2);
+            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strCity), 0, bArr, i, Math.Min(strCity.Length * 2, 64));
             i += 64;
             //  offset 422, size    64
-            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strState), 0, bArr, i, strState.Length * 2);
+            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strState), 0, bArr, i, Math.Min(strState.Length * 2, 64));
             i += 64;
             //  offset 486, size     64
-            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strCountry), 0, bArr, i, strCountry.Length * 2);
+            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strCountry), 0, bArr, i, Math.Min(strCountry.Length * 2, 64));
             i += 64;
             //  offset 550, size     64
-            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strPhone1), 0, bArr, i, strPhone1.Length * 2);
+            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strPhone1), 0, bArr, i, Math.Min(strPhone1.Length * 2, 64));
             i += 64;
             //  offset 614, size     64
-            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strPhone2), 0, bArr, i, strPhone2.Length * 2);
+            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strPhone2), 0, bArr, i, Math.Min(strPhone2.Length * 2, 64));
             i += 64;
             //  offset 678, size     64
-            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strPhone3), 0, bArr, i, strPhone3.Length * 2);
+            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strPhone3), 0, bArr, i, Math.Min(strPhone3.Length * 2, 64));
             i += 64;
             //  offset 742, size     64
-            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strEMail1), 0, bArr, i, strEMail1.Length * 2);
+            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strEMail1), 0, bArr, i, Math.Min(strEMail1.Length * 2, 64));
             i += 64;
             //  offset 806, size     64
-            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strEMail2), 0, bArr, i, strEMail2.Length * 2);
+            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strEMail2), 0, bArr, i, Math.Min(strEMail2.Length * 2, 64));
             i += 64;
             //  offset 870, size     64
-            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strType), 0, bArr, i, strType.Length * 2);
+            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strType), 0, bArr, i, Math.Min(strType.Length * 2, 64));
             i += 64;
             //  offset 934, size      8
             Buffer.BlockCopy(BitConverter.GetBytes(dtInstallDate.ToBinary()), 0, bArr, i, 8);
             i += 8;
             //  offset 942, size     64
-            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strCustomField1), 0, bArr, i, strCustomField1.Length * 2);
+            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strCustomField1), 0, bArr, i, Math.Min(strCustomField1.Length * 2, 64));
             i += 64;
             //  offset 1006, size     64
-            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strCustomField2), 0, bArr, i, strCustomField2.Length * 2);
+            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strCustomField2), 0, bArr, i, Math.Min(strCustomField2.Length * 2, 64));
             i += 64;
             //  offset 1070, size     64
-            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strCustomField3), 0, bArr, i, strCustomField3.Length * 2);
+            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strCustomField3), 0, bArr, i, Math.Min(strCustomField3.Length * 2, 64));
             i += 64;
             //  offset 1134, size    256
-            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strNotes), 0, bArr, i, strNotes.Length * 2);
+            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strNotes), 0, bArr, i, Math.Min(strNotes.Length * 2, 256));
             i += 256;
             //  offset 1390, size     64
-            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strRemotePhone), 0, bArr, i, strRemotePhone.Length * 2);
+            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strRemotePhone), 0, bArr, i, Math.Min(strRemotePhone.Length * 2, 64));
             i += 64;
             //  offset 1454, size      8
             Buffer.BlockCopy(BitConverter.GetBytes(dtAccessedDateTime.ToBinary()), 0, bArr, i, 8);
             i += 8;
             //  offset 1462, size    160
-            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strPairIdentifier), 0, bArr, i, strPairIdentifier.Length * 2);
+            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strPairIdentifier), 0, bArr, i, Math.Min(strPairIdentifier.Length * 2, 160));
             i += 160;
             //  offset 1622, size      4
             Buffer.BlockCopy(BitConverter.GetBytes(i32CurrentUserIndex), 0, bArr, i, 4);
