@@ -45,10 +45,10 @@ namespace ForceManagerAccount
             byte[] bArr = new byte[i32RecordSize];
 
             // A Unicode (UTF-16) character typically uses 2 bytes and is therefor the offset value is multiplied by 2.
-            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strRemoteCode), 0x00000000, bArr, i32Index, strRemoteCode.Length * 2); 
+            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strRemoteCode), 0x00000000, bArr, i32Index, Math.Min(strRemoteCode.Length * 2, 32)); 
 
             i32Index += 32;
-            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strInstallerCode), 0x00000000, bArr, i32Index, strInstallerCode.Length * 2);
+            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strInstallerCode), 0x00000000, bArr, i32Index, Math.Min(strInstallerCode.Length * 2, 32));
 
             i32Index += 32;
             Buffer.BlockCopy(BitConverter.GetBytes(qwGeneralOptions), 0x00000000, bArr, i32Index, 8);
@@ -57,16 +57,16 @@ namespace ForceManagerAccount
             Buffer.BlockCopy(gdCloudIdentifier.ToByteArray(), 0x00000000, bArr, i32Index, 16);
 
             i32Index += 16;
-            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strCloudAddress), 0x00000000, bArr, i32Index, strCloudAddress.Length * 2);
+            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strCloudAddress), 0x00000000, bArr, i32Index, Math.Min(strCloudAddress.Length * 2, 256));
 
             i32Index += 256;
-            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strCustomField1Name), 0x00000000, bArr, i32Index, strCustomField1Name.Length * 2);
+            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strCustomField1Name), 0x00000000, bArr, i32Index, Math.Min(strCustomField1Name.Length * 2, 32));
 
             i32Index += 32;
-            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strCustomField2Name), 0x00000000, bArr, i32Index, strCustomField2Name.Length * 2);
+            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strCustomField2Name), 0x00000000, bArr, i32Index, Math.Min(strCustomField2Name.Length * 2, 32));
 
             i32Index += 32;
-            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strCustomField3Name), 0x00000000, bArr, i32Index, strCustomField3Name.Length * 2);
+            Buffer.BlockCopy(Encoding.Unicode.GetBytes(strCustomField3Name), 0x00000000, bArr, i32Index, Math.Min(strCustomField3Name.Length * 2, 32));
 
             return bArr;
         }
