@@ -151,6 +151,13 @@ namespace ForceManager
                     {
                         Message.ShowMessage(this, ((App)System.Windows.Application.Current).FindStringResource("Apply"), strMessage, MessageBoxButton.OK);
                     }
+
+                    // A failed save leaves the account open, so its edits are not lost.
+                    if (null != AccntForceManager)
+                    {
+                        bttn.IsDefault                              = false;
+                        return;
+                    }
                 }
 
                 Mouse.OverrideCursor                        = Cursors.Wait;

@@ -224,9 +224,12 @@ namespace ForceManager
                 {
                     Message.ShowMessage(this, (Application.Current as App).FindStringResource("Remove"), strErrorMessage, MessageBoxButton.OK);
                 }
+
+                // A failed save leaves the account open, so its edits are not lost.
+                if (null != AccntForceManager) { bttn.IsDefault = false; return; }
             }
 
-            // The removal goes ahead even when the disconnect or the close reported an error.
+            // The removal goes ahead even when the disconnect or a close without saving reported an error.
             Mouse.OverrideCursor = Cursors.Wait;
             try
             {

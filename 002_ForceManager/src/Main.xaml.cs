@@ -652,6 +652,13 @@ namespace ForceManager
                 {
                     Message.ShowMessage(this, (Application.Current as App).FindStringResource("New"), strError, MessageBoxButton.OK);
                 }
+
+                // A failed save leaves the account open, so its edits are not lost.
+                if (null != AccntForceManager)
+                {
+                    bttnSender.IsDefault = false;
+                    return;
+                }
             }
 
             // Set a default and standard configuration, verify also that Cancel is not selected.
@@ -796,6 +803,13 @@ namespace ForceManager
                 if (0 < strError.Length)
                 {
                     Message.ShowMessage(this, (Application.Current as App).FindStringResource("Open"), strError, MessageBoxButton.OK);
+                }
+
+                // A failed save leaves the account open, so its edits are not lost.
+                if (null != AccntForceManager)
+                {
+                    bttnSender.IsDefault = false;
+                    return;
                 }
             }
 
