@@ -71,6 +71,13 @@ namespace ForceCom.Tests
                     Assert.True(ForceComManager.CloseChannel(dwId));
                 }
             }
+
+            // with the first of two channels closed, a new one still gets a free ID
+            uint dwFirst = NetClient(), dwSecond = NetClient();
+            Assert.True(ForceComManager.CloseChannel(dwFirst));
+            uint dwThird = NetClient();
+            Assert.True(ForceComManager.CloseChannel(dwSecond));
+            Assert.True(ForceComManager.CloseChannel(dwThird));
         }
 
         /// <summary>Connects a NET client (with the buffer size given, before it connects) to a fresh panel, runs the steps in session, then closes both.</summary>

@@ -53,6 +53,7 @@ namespace ForceCom.Tests
         [InlineData("Zone 1", 16, ParameterType.Text, 1252)]
         [InlineData("Zoné", 16, ParameterType.Text, 65001)]
         [InlineData("Zone", 16, ParameterType.Text, 1200)]
+        [InlineData("Zone", 15, ParameterType.Text, 1200)]
         [InlineData("0101010110011001", 2, ParameterType.BitField, 1252)]
         [InlineData("0A0B", 2, ParameterType.ByteArray, 1252)]
         [InlineData("ABC", 3, ParameterType.CharArray, 1252)]

@@ -129,6 +129,8 @@ namespace ForceManagerAccount.Tests
 
             Assert.Equal(accnt1.PrmInfLst.PrmInfoList.Count, accnt1.ParamList.Count);
             accnt1.AccntInfo.strCity = "Haifa";
+            // longer than its 32-character slot: cut, not spilled into City
+            accnt1.AccntInfo.strAddress = "12 Long Street, Industrial Zone North, Block 4";
             Assert.True(accnt1.GetAccountParameter(prminf.Identifier).FromString("Shop 7", 1, prminf, 1252, null));
             accnt1.LogList.Add("Alarm zone 1");
             accnt1.LogList.Add("Disarm user 2");
@@ -143,6 +145,7 @@ namespace ForceManagerAccount.Tests
             Account read = Account.Read(0, usr, strFile);
             Assert.Equal("Lee", read.AccntInfo.strLastName);
             Assert.Equal("Haifa", read.AccntInfo.strCity);
+            Assert.Equal("12 Long Street, Industrial Zone ", read.AccntInfo.strAddress);
             Assert.Equal(strVersionLine, read.AccntInfo.strVersionLine);
             Assert.Equal("Shop 7", read.GetAccountParameter(prminf.Identifier).ToString(1, prminf, 1252, null));
             Assert.Equal(new[] { "Alarm zone 1", "Disarm user 2" }, read.LogList);
@@ -244,6 +247,12 @@ namespace ForceManagerAccount.Tests
                 bArr[i32Offset] ^= 0x55;
                 File.WriteAllBytes(strFile, bArr);
             }
+
+            // a file that is not an account file is refused and left as it was
+            string strOther = Path.Combine(strFolder, "Other.bin");
+            File.WriteAllBytes(strOther, new byte[4096]);
+            Assert.Null(User.Read(strPassword, strOther));
+            Assert.Equal(new byte[4096], File.ReadAllBytes(strOther));
         }
 
         [Fact]
