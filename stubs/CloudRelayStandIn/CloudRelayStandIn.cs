@@ -1,5 +1,5 @@
 // CloudRelayStandIn: stands in for the cloud relay service that ForceCom's CLOUD channel
-// (class Cloud in 001_ForceCom/src/ForceCom/ForceCOM.cs) reaches over HTTP: it serves the JSON
+// (class Cloud in ForceCom/src/ForceCom/ForceCOM.cs) reaches over HTTP: it serves the JSON
 // POSTs /api/Service/Pair, UnPair, Connect, Raw and Disconnect on http://127.0.0.1:<port>/.
 // Every request is {"header":{"webUserId","oSType","oSVersion","appVersion","pairEntityId",
 // "sessionToken"},"data":...}.

@@ -1,5 +1,5 @@
 // ModemStandIn: stands in for the dial-up modem that ForceCom's MODEM channel
-// (001_ForceCom/src/ForceCom/Modem.cs) drives through a serial port: a Hayes-style modem with
+// (ForceCom/src/ForceCom/Modem.cs) drives through a serial port: a Hayes-style modem with
 // verbose basic result codes (OK, CONNECT, RING, NO CARRIER, ERROR).
 // - Its serial port is a pseudo-terminal that socat makes at the path given; the MODEM channel
 //   opens that path in the COM port's place ("/tmp/modem,9600,None,8,One").
