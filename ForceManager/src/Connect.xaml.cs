@@ -64,7 +64,7 @@ namespace ForceManager
         /// Shows the connect field (strGrdConnectField names its label resource) with its value and the
         /// button row named strGrdConnect: "grdConnectWaitConnect" (PSTN: dial or wait for the call),
         /// "grdWaitConnect" (network) or "grdConnect" (cloud, local). blIsPstnWaitConnect comes back
-        /// true when a Connect button was pressed, which Main.2.xaml.cs reads as "connect"
+        /// true when a Connect button was pressed, which Main.PanelButtons.cs reads as "connect"
         /// (ConnectMode 0, ORIGIN), and false for Wait Connect (ConnectMode 1, ANSWER).
         /// </summary>
         public static bool ShowConnect(Window winOwner, string strTitle, string strGrdConnect, string strGrdConnectField, string strGrdConnectFieldValue,
