@@ -6,7 +6,7 @@ namespace ForceManager
 {
     public partial class Main
     {
-        private sealed partial class m
+        private sealed partial class AuthenticationThreadArgs
         {
             /// <summary>
             /// Runs on a worker thread, so every touch of window controls goes through
@@ -64,7 +64,7 @@ namespace ForceManager
                                                                                                                                      cl.tggleConnectionStatus.IsChecked = true;
                                                                                                                                      // Channel type 0x02 turns firmware upgrade off; any
                                                                                                                                      // other type turns it on.
-                                                                                                                                     cl.bttnFirmwareUpgrade.IsEnabled = !(0x02 == bChannelType);
+                                                                                                                                     cl.bttnFirmwareUpgrade.IsEnabled = !((byte)ForceCom.ChannelType.MODEM == bChannelType);
                                                                                                                                  }));
 
                     AppLogRecord.Write(new AppLogRecord () {
@@ -86,7 +86,7 @@ namespace ForceManager
                 }
             }
             /* -------------------------------- */
-            /* end of private sealed class m */
+            /* end of private sealed class AuthenticationThreadArgs */
         }
         /// <summary>
         /// Holds the arguments for one SetCellsNewValue call so it can be run later as a
@@ -129,7 +129,7 @@ namespace ForceManager
                 {
                     // Code 162 drops the connection: the channel is closed, errors from
                     // CloseChannel are ignored, and ui32Chnnl is zeroed in every case.
-                    case (ForceCom.LastResult)162:
+                    case ForceCom.LastResult.Disconnected:
                         mnwndw.tggleConnectionStatus.IsChecked = false;
                         mnwndw.bttnFirmwareUpgrade.IsEnabled = false;
                         try
@@ -146,18 +146,18 @@ namespace ForceManager
                         break;
                     // Codes 131 to 140 keep the connection shown as live, with the firmware rule
                     // based on channel type as in AuthenticationThread.
-                    case (ForceCom.LastResult)131:
-                    case (ForceCom.LastResult)132:
-                    case (ForceCom.LastResult)133:
-                    case (ForceCom.LastResult)134:
-                    case (ForceCom.LastResult)135:
-                    case (ForceCom.LastResult)136:
-                    case (ForceCom.LastResult)137:
-                    case (ForceCom.LastResult)138:
-                    case (ForceCom.LastResult)139:
-                    case (ForceCom.LastResult)140:
+                    case ForceCom.LastResult.ConnectedCode1:
+                    case ForceCom.LastResult.ConnectedCode2:
+                    case ForceCom.LastResult.ConnectedCode3:
+                    case ForceCom.LastResult.ConnectedCode4:
+                    case ForceCom.LastResult.ConnectedCode5:
+                    case ForceCom.LastResult.ConnectedCode6:
+                    case ForceCom.LastResult.ConnectedCode7:
+                    case ForceCom.LastResult.ConnectedCode8:
+                    case ForceCom.LastResult.ConnectedCode9:
+                    case ForceCom.LastResult.Connected:
                         mnwndw.tggleConnectionStatus.IsChecked = true;
-                        mnwndw.bttnFirmwareUpgrade.IsEnabled = !((ForceCom.ChannelType)0x02 == ForceCom.ForceComManager.GetChannelType(mnwndw.ui32Chnnl));
+                        mnwndw.bttnFirmwareUpgrade.IsEnabled = !(ForceCom.ChannelType.MODEM == ForceCom.ForceComManager.GetChannelType(mnwndw.ui32Chnnl));
                         break;
                 }
             }

@@ -22,7 +22,7 @@ namespace ForceManager
     /// </summary>
     public partial class Main : Window
     {
-        private sealed partial class m
+        private sealed partial class AuthenticationThreadArgs
         {
             /// <summary>
             /// Both byte fields hold values only from 0 to 255; a wider code would need a wider
