@@ -63,17 +63,17 @@ namespace ForceManager
         /// <summary>
         /// Shows the connect field (strGrdConnectField names its label resource) with its value and the
         /// button row named strGrdConnect: "grdConnectWaitConnect" (PSTN: dial or wait for the call),
-        /// "grdWaitConnect" (network) or "grdConnect" (cloud, local). blIsPstnWaitConnect comes back
+        /// "grdWaitConnect" (network) or "grdConnect" (cloud, local). blDial comes back
         /// true when a Connect button was pressed, which Main.PanelButtons.cs reads as "connect"
         /// (ConnectMode 0, ORIGIN), and false for Wait Connect (ConnectMode 1, ANSWER).
         /// </summary>
         public static bool ShowConnect(Window winOwner, string strTitle, string strGrdConnect, string strGrdConnectField, string strGrdConnectFieldValue,
-            bool blUsePstnPassword, out bool blIsPstnWaitConnect, out string strRemoteAddress, out string strPassword)
+            bool blUsePstnPassword, out bool blDial, out string strRemoteAddress, out string strPassword)
         {
             Connect cnnct = null;
             FrameworkElement frmwrkelmnt = null;
 
-            blIsPstnWaitConnect = false;
+            blDial = false;
             strRemoteAddress = string.Empty;
             strPassword = string.Empty;
 
@@ -105,7 +105,7 @@ namespace ForceManager
                 return (false);
             }
 
-            blIsPstnWaitConnect = cnnct.blDial;
+            blDial = cnnct.blDial;
             strRemoteAddress = cnnct.txtConnectField.Text.Trim();
             strPassword = cnnct.psswrdPassword.Password;
 

@@ -97,7 +97,7 @@ namespace ForceManager
         private void bttnConnect_Click(object sender, RoutedEventArgs e)
         {
             #region // Declaration
-            bool blIsPstnWaitConnect = false;
+            bool blDial = false;
             bool blUsePstnPassword = false;
             byte bChannelType = 0;
             byte bConnectMode = 0;
@@ -184,14 +184,14 @@ namespace ForceManager
             }
 
             // Display connect dialog
-            if (true == Connect.ShowConnect(this, strTitle, strGrdConnect, strGrdConnectField, strGrdConnectFieldValue, blUsePstnPassword, out blIsPstnWaitConnect, out strRemoteAddress, out strPassword))
+            if (true == Connect.ShowConnect(this, strTitle, strGrdConnect, strGrdConnectField, strGrdConnectFieldValue, blUsePstnPassword, out blDial, out strRemoteAddress, out strPassword))
             {
                 #region // Display connect form
                 switch ((ForceCom.ChannelType)bChannelType)
                 {
                 case ForceCom.ChannelType.MODEM:
                     // PSTN connect
-                    if (blIsPstnWaitConnect)
+                    if (blDial)
                     {
                         strOperationName = ((App.Current as App).FindStringResource("Connect")) + " " + ((App.Current as App).FindStringResource("PSTN")) + " - " + strRemoteAddress;
                     }
@@ -252,7 +252,7 @@ namespace ForceManager
                 strMessage = string.Format("{0}: {1}", (Application.Current as App).FindStringResource(strGrdConnectField), strRemoteAddress);
                 // Connect mode 0 (ORIGIN) when a Connect button was chosen (PSTN dials, cloud and
                 // local connect) and 1 (ANSWER) for Wait Connect (PSTN, network).
-                bConnectMode = (byte)(blIsPstnWaitConnect ? 0 : 1);
+                bConnectMode = (byte)(blDial ? 0 : 1);
 
                 #region // Thread
                 thread = new System.Threading.Thread(() =>

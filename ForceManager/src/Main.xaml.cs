@@ -598,9 +598,9 @@ namespace ForceManager
 
         private void bttnNew_Click(object sender, RoutedEventArgs e)
         {
-            StringBuilder stbldrEncryption = null;
+            StringBuilder stbldrVersionLine = null;
             string strError = string.Empty;
-            string strEncryption = string.Empty;
+            string strVersionLine = string.Empty;
             Button bttnSender = (Button)sender;
             MessageBoxResult msgbxrslt = MessageBoxResult.None;
 
@@ -662,12 +662,12 @@ namespace ForceManager
             }
 
             // Set a default and standard configuration, verify also that Cancel is not selected.
-            if (New.ShowNew(this, out strEncryption) && !String.IsNullOrEmpty(strEncryption))
+            if (New.ShowNew(this, out strVersionLine) && !String.IsNullOrEmpty(strVersionLine))
             {
                 Mouse.OverrideCursor = Cursors.Wait;
 
-                // On the strEncryption string create a File encryption string with the language settings.
-                stbldrEncryption = new StringBuilder(strEncryption);
+                // The language setting gives the version line its language code (characters 30 and 31).
+                stbldrVersionLine = new StringBuilder(strVersionLine);
 
                 switch ((Application.Current as App).LocalSttngsForceManager.Language)
                 {
@@ -677,50 +677,50 @@ namespace ForceManager
                         // code. The string from New.ShowNew must therefore be at least 32
                         // characters long, or the indexer throws. Any language not listed falls to
                         // the default and gets "EN".
-                        stbldrEncryption[30] = 'E';
-                        stbldrEncryption[31] = 'N';
+                        stbldrVersionLine[30] = 'E';
+                        stbldrVersionLine[31] = 'N';
                         break;
 
                     case "Hebrew":
-                        stbldrEncryption[30] = 'H';
-                        stbldrEncryption[31] = 'E';
+                        stbldrVersionLine[30] = 'H';
+                        stbldrVersionLine[31] = 'E';
                         break;
 
                     // Both the English name and the native name of each language map to the same
                     // code, so either form of the Language setting produces the same file
                     // encryption.
                     case "עברית":
-                        stbldrEncryption[30] = 'H';
-                        stbldrEncryption[31] = 'E';
+                        stbldrVersionLine[30] = 'H';
+                        stbldrVersionLine[31] = 'E';
                         break;
 
                     case "Russian":
-                        stbldrEncryption[30] = 'R';
-                        stbldrEncryption[31] = 'U';
+                        stbldrVersionLine[30] = 'R';
+                        stbldrVersionLine[31] = 'U';
                         break;
 
                     case "Русский":
-                        stbldrEncryption[30] = 'R';
-                        stbldrEncryption[31] = 'U';
+                        stbldrVersionLine[30] = 'R';
+                        stbldrVersionLine[31] = 'U';
                         break;
 
                     case "Spanish":
-                        stbldrEncryption[30] = 'E';
-                        stbldrEncryption[31] = 'S';
+                        stbldrVersionLine[30] = 'E';
+                        stbldrVersionLine[31] = 'S';
                         break;
 
                     case "Español":
-                        stbldrEncryption[30] = 'E';
-                        stbldrEncryption[31] = 'S';
+                        stbldrVersionLine[30] = 'E';
+                        stbldrVersionLine[31] = 'S';
                         break;
                 }
 
                 // The patched string is used for the title bar as well as for the account, so the
                 // title shows the language code as it was stored.
-                strEncryption = stbldrEncryption.ToString();
+                strVersionLine = stbldrVersionLine.ToString();
 
                 // Set a new account with the encryption value so we can set all its fields to default value.
-                AccntForceManager = new Account(ForceParameter.VersionLine.FromDisplay(strEncryption));
+                AccntForceManager = new Account(ForceParameter.VersionLine.FromDisplay(strVersionLine));
 
                 InitDataView();
 
@@ -733,11 +733,11 @@ namespace ForceManager
                 // Update the title string with new account encryption.
                 if (String.IsNullOrWhiteSpace(App.strAppRevision))
                 {
-                    Title = App.strAppName + " " + App.strAppVersion + " - " + strEncryption;
+                    Title = App.strAppName + " " + App.strAppVersion + " - " + strVersionLine;
                 }
                 else
                 {
-                    Title = App.strAppName + " " + App.strAppVersion + "-" + App.strAppRevision + " - " + strEncryption;
+                    Title = App.strAppName + " " + App.strAppVersion + "-" + App.strAppRevision + " - " + strVersionLine;
                 }
                 // Set the Title bar for User interface.
                 lblTitle.Content = Title;

@@ -451,8 +451,8 @@ namespace ForceCom {
             UInt16 wIndex = 0;
             UInt16 wTempIndex = 0, wLength = 0;
             UInt16 wTempEncryptIndex = 0;
-            UInt16 wLenId = 0;
             UInt16 wCRC = 0;
+            UInt16 wBodyLength = 0;
             UInt16 wDataLength = 0, wXDataLength = 0;
             DateTime dtnMsgReceived = DateTime.UtcNow;
             Int64 i64ReceptionTS = dtnMsgReceived.Ticks;
@@ -470,9 +470,9 @@ namespace ForceCom {
 
             //read crc and length
             wTempIndex = 1;
-            wLenId = wLenId.ToBinary(bFrame, wTempIndex, 4, NumberStyles.HexNumber);
-            wTempIndex += 4;
             wCRC = wCRC.ToBinary(bFrame, wTempIndex, 4, NumberStyles.HexNumber);
+            wTempIndex += 4;
+            wBodyLength = wBodyLength.ToBinary(bFrame, wTempIndex, 4, NumberStyles.HexNumber);
             wTempIndex += 4;
 
             if (0x22 != bFrame[wTempIndex]) {
@@ -480,13 +480,13 @@ namespace ForceCom {
                 return LastResult.InvalidFrame;
             }
 
-            if ((wTempIndex + wCRC + 1) != wFrameLength) {
+            if ((wTempIndex + wBodyLength + 1) != wFrameLength) {
                 //error detected
                 return LastResult.InvalidLength;
             }
 
             if (!FrmAttrbts.HasFlag(FrameAttributes.IgnoreCRC)) {
-                if (wLenId != ForceComData.CalcLCPCRC(bFrame, wTempIndex, wCRC)) {
+                if (wCRC != ForceComData.CalcLCPCRC(bFrame, wTempIndex, wBodyLength)) {
                     //error detected
                     return LastResult.InvalidCRC;
                 }
