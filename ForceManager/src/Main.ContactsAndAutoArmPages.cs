@@ -143,7 +143,7 @@ namespace ForceManager
                 // RowViewList is 0-based while row numbers start at 1, hence the -1.
                 rwvw = tblvw.RowViewList[i32RowNumber - 1];
 
-                // Create the cls_CellMetadata for the first cell (empty)
+                // Create the CellMetadata for the first cell (empty)
                 i32ColNumber = 0; // going to be used in all the code down there
                 rwvw.CellMetadataList.Add(new CellMetadata());
                 cllmd = rwvw.CellMetadataList[i32ColNumber];
@@ -165,7 +165,7 @@ namespace ForceManager
                 cllmd.Order = (byte)i32RowNumber;
                 cllmd.DefaultValue = "DefaultContactName";
 
-                // Create the cls_CellMetadata with the 14 bits
+                // Create the CellMetadata with the 14 bits
                 for (i32TempOrder = 0; i32TempOrder < 14; i32TempOrder++)
                 {
                     i32ColNumber++;
@@ -242,7 +242,7 @@ namespace ForceManager
                 // RowViewList is 0-based while row numbers start at 1, hence the -1.
                 rwvw = tblvw.RowViewList[i32RowNumber - 1];
 
-                // Create the cls_CellMetadata for the first cell (empty)
+                // Create the CellMetadata for the first cell (empty)
                 i32ColNumber = 0; // going to be used in all the code down there
                 rwvw.CellMetadataList.Add(new CellMetadata());
                 cllmd = rwvw.CellMetadataList[i32ColNumber];
@@ -260,7 +260,7 @@ namespace ForceManager
                 cllmd.Order = (byte)i32RowNumber;
                 cllmd.DefaultValue = "DefaultContactName";
 
-                // Create the cls_CellMetadata with the 16 bits
+                // Create the CellMetadata with the 16 bits
                 for (i32TempOrder = 0; i32TempOrder < i32ExportImportEncryptBlockSize; i32TempOrder++)
                 {
                     // Add new cel
@@ -321,7 +321,7 @@ namespace ForceManager
             tblvw.RowViewList.Add(new RowView());
             rwvw = tblvw.RowViewList[i32RowNumber];
 
-            // Create the c_CellMetadata for the first cell (empty)
+            // Create the CellMetadata for the first cell (empty)
             i32ColNumber = 0; // going to be used in all the code below
             rwvw.CellMetadataList.Add(new CellMetadata());
             cllmd = rwvw.CellMetadataList[i32ColNumber];
@@ -346,7 +346,7 @@ namespace ForceManager
             tblvw.RowViewList.Add(new RowView());
             rwvw = tblvw.RowViewList[i32RowNumber];
 
-            // Create the c_CellMetadata for the first cell (empty)
+            // Create the CellMetadata for the first cell (empty)
             i32ColNumber = 0; // going to be used in all the code below
             rwvw.CellMetadataList.Add(new CellMetadata());
             cllmd = rwvw.CellMetadataList[i32ColNumber];
@@ -367,7 +367,7 @@ namespace ForceManager
             tblvw.RowViewList.Add(new RowView());
             rwvw = tblvw.RowViewList[i32RowNumber];
 
-            // Create the c_CellMetadata for the first cell (empty)
+            // Create the CellMetadata for the first cell (empty)
             i32ColNumber = 0; // going to be used in all the code below
             rwvw.CellMetadataList.Add(new CellMetadata());
             cllmd = rwvw.CellMetadataList[i32ColNumber];
@@ -542,7 +542,7 @@ namespace ForceManager
                 // RowViewList is 0-based while partition numbers start at 1, hence the -1.
                 rwvw = tblvw.RowViewList[i32RowNumber - 1];
 
-                // Create the c_CellMetadata for the first cell (empty)
+                // Create the CellMetadata for the first cell (empty)
                 i32ColNumber = 0; // going to be used in all the code below
                 rwvw.CellMetadataList.Add(new CellMetadata());
                 cllmd = rwvw.CellMetadataList[i32ColNumber];
@@ -785,7 +785,7 @@ namespace ForceManager
                 // RowViewList is 0-based while period numbers start at 1, hence the -1.
                 rwvw = tblvw.RowViewList[i32RowNumber - 1];
 
-                // Create the c_CellMetadata for the first cell (empty)
+                // Create the CellMetadata for the first cell (empty)
                 i32ColNumber = 0;   // going to be used in all the lines to follow
 
                 // Period Number

@@ -94,13 +94,13 @@ namespace ForceManager
 
 			if ( (byte)ForceCom.ChannelType.MODEM == bChannelType )
 			{
-				ForceCom.ForceComManager.SetBufferSize( ui32Chnnl, (ushort)(250) );
-				ForceCom.ForceComManager.SetWaitTimeout( ui32Chnnl, MONITOR_PASSWORD, (ushort)(20) );
+				ForceCom.ForceComManager.SetBufferSize( ui32Chnnl, ui16ForceComModemBufferSize );
+				ForceCom.ForceComManager.SetWaitTimeout( ui32Chnnl, MONITOR_PASSWORD, ui16ForceComModemWaitTimeout );
 			}
 			else
 			{
-				ForceCom.ForceComManager.SetBufferSize( ui32Chnnl, (ushort)(1000) );
-				ForceCom.ForceComManager.SetWaitTimeout( ui32Chnnl, MONITOR_PASSWORD, (ushort)(120) );
+				ForceCom.ForceComManager.SetBufferSize( ui32Chnnl, ui16ForceComNetBufferSize );
+				ForceCom.ForceComManager.SetWaitTimeout( ui32Chnnl, MONITOR_PASSWORD, ui16ForceComNetWaitTimeout );
 			}
 
 			bl = ForceCom.ForceComManager.ConnectChannel( ui32Chnnl, strRemoteAddress, strPassword, bConnectMode, 0, string.Empty, null );
@@ -870,7 +870,7 @@ VOID_2:
 					pr[6] = (byte)( 0 );
 					pr[7] = (byte)( 0 );
 
-					bl = ForceCom.ForceComManager.WriteChannel( ui32Chnnl, pr, (uint)(8), (byte)(3), (byte)((int)(cmprsmd)), ref ui32Ln, string.Empty, null );
+					bl = ForceCom.ForceComManager.WriteChannel( ui32Chnnl, pr, (uint)(8), (byte)(3), (byte)cmprsmd, ref ui32Ln, string.Empty, null );
 					if ( false == bl )
 					{
 						pr = null;
@@ -1055,7 +1055,7 @@ VOID_2:
 
 					if (ui32Chnnl != 0)
 					{
-						bl = ForceCom.ForceComManager.WriteChannel(ui32Chnnl, pr, (uint)(8), (byte)(3), (byte)((int)(cmprsmd)), ref ui32Ln, string.Empty, null);
+						bl = ForceCom.ForceComManager.WriteChannel(ui32Chnnl, pr, (uint)(8), (byte)(3), (byte)cmprsmd, ref ui32Ln, string.Empty, null);
 						if (false == bl)
 						{
 							pr = null;
@@ -1090,7 +1090,7 @@ VOID_2:
 			if (( blRestore ) && ( 0 != ui32Chnnl ))
 			{
 				pr = new byte[8] { 64, 3, 255, 255, 255, 255, 0, 0 };
-				ForceCom.ForceComManager.WriteChannel( ui32Chnnl, pr, (uint)(8), (byte)(3), (byte)((int)(cmprsmd)), ref ui32Ln, string.Empty, null );
+				ForceCom.ForceComManager.WriteChannel( ui32Chnnl, pr, (uint)(8), (byte)(3), (byte)cmprsmd, ref ui32Ln, string.Empty, null );
 				pr = null;
 			}
 

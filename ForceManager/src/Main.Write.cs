@@ -617,7 +617,7 @@ namespace ForceManager
 
 				ui32Ln = 0;
 
-				bl = ForceCom.ForceComManager.WriteChannel( ui32Chnnl, pr1, (uint)(pr1.Length), (byte)(ForceCom.DataType.Record), (byte)((int)(cmprsmd)), ref ui32Ln, string.Empty, null );
+				bl = ForceCom.ForceComManager.WriteChannel( ui32Chnnl, pr1, (uint)(pr1.Length), (byte)(ForceCom.DataType.Record), (byte)cmprsmd, ref ui32Ln, string.Empty, null );
 				if ( false == bl )
 				{
 					if (( 0 == ui32Chnnl ) || blCancelOperation )

@@ -380,7 +380,7 @@ namespace ForceManager {
         /// <param name="strText">Text to display</param>
         /// <returns>Password</returns>
         private string PasswordRetry(string strTitle, string strText) {
-            for (int x = 0; x < 3; x++) {
+            for (int x = 0; x < i32PasswordRetryNumber; x++) {
                 if (MessageBoxResult.OK != Message.ShowEnterPassword(this, strTitle, strText, out string strPassword)) {
                     return string.Empty;
                 }
