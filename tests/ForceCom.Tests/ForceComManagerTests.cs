@@ -15,10 +15,10 @@ using Xunit;
 namespace ForceCom.Tests
 {
     /// <summary>
-    /// The jobs of ForceComManager as a caller runs them, against a panel played by ForceCom's LOOPBACK mode on 127.0.0.1.
+    /// ForceComManager as a caller runs it, against a panel played by ForceCom's LOOPBACK mode on 127.0.0.1.
     /// </summary>
     [Collection(LoopbackCollection.Name)]
-    public class ForceComJobTests
+    public class ForceComManagerTests
     {
         private const string Pw = LoopbackPanel.MonitorPassword;
 

@@ -9,7 +9,7 @@ using Xunit;
 namespace ForceCom.Tests
 {
     /// <summary>
-    /// ForceParameter: value conversions (job 7), the authentication record, and the members that
+    /// ForceParameter: value conversions, the authentication record, and the members that
     /// ForceManager uses (version lines, compatibility, read requests, access rights).
     /// </summary>
     public class ForceParameterTests

@@ -9,7 +9,7 @@ namespace ForceCom.Tests
 {
     /// <summary>
     /// The frame rules a panel applies to what it receives. (A frame built and parsed back with escaping, encryption and CRC,
-    /// and the LZ round trip, are what the record job runs: its records hold every delimiter byte and its large write is
+    /// and the LZ round trip, are covered by ForceComManagerTests.RecordsAreReadAndWritten: its records hold every delimiter byte and its large write is
     /// LZ compressed.)
     /// </summary>
     [Collection(LoopbackCollection.Name)]

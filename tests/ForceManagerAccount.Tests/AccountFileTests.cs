@@ -8,7 +8,7 @@ using Xunit;
 namespace ForceManagerAccount.Tests
 {
     /// <summary>
-    /// The jobs of the account file, called as ForceManager's Signup, Signin and Main call them.
+    /// The account file, called as ForceManager's Signup, Signin and Main call them.
     /// Each test works on its own account file in its own temporary folder.
     /// </summary>
     public sealed class AccountFileTests : IDisposable
