@@ -355,11 +355,9 @@ namespace ForceManager
             // Runs on the UI thread, because the status cells are bound to grids.
             Dispatcher.Invoke(DispatcherPriority.Normal, new ThreadStart(delegate()
             {
-                Main dg = this;
-
-                for (i32TblIndex = 0; i32TblIndex < dg.AccntForceManagerDataView.StatusTableViewList.Count; i32TblIndex++)
+                for (i32TblIndex = 0; i32TblIndex < AccntForceManagerDataView.StatusTableViewList.Count; i32TblIndex++)
                 {
-                    tblvw = dg.AccntForceManagerDataView.StatusTableViewList[i32TblIndex];
+                    tblvw = AccntForceManagerDataView.StatusTableViewList[i32TblIndex];
                     for (i32RwIndex = 0; i32RwIndex < tblvw.RowViewList.Count; i32RwIndex++)
                     {
                         rwvw = tblvw.RowViewList[i32RwIndex];

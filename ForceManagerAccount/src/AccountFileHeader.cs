@@ -85,7 +85,7 @@ namespace ForceManagerAccount
         /// </summary>
         public static bool IsFileValid(FileStream fstrm)
         {
-            byte[] bResidentalMD5 = null;
+            byte[] bStoredMD5 = null;
             byte[] bComputedMD5 = null;
             AccountFileHeader flhdr = null;
 
@@ -98,7 +98,7 @@ namespace ForceManagerAccount
             {
                 flhdr = Read(fstrm);
 
-                bResidentalMD5 = ReadMD5(fstrm);
+                bStoredMD5 = ReadMD5(fstrm);
                 bComputedMD5 = fstrm.MD5Hash(i32RecordSize);
             }
             catch
@@ -111,7 +111,7 @@ namespace ForceManagerAccount
                 Compatibility(flhdr, fstrm);
             }
 
-            return flhdr.gdSignature.Equals(new Guid(strSignature)) && bResidentalMD5.SequenceEqual(bComputedMD5) && flhdr.dwVersion == dwCurrentVersion;
+            return flhdr.gdSignature.Equals(new Guid(strSignature)) && bStoredMD5.SequenceEqual(bComputedMD5) && flhdr.dwVersion == dwCurrentVersion;
         }
 
         /// <summary>

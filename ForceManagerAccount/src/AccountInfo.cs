@@ -293,7 +293,7 @@ namespace ForceManagerAccount
                                          User           usr,
                                          FileStream     fstrm)
         {
-            byte[]             bArr = null, key0a = null, key0b = null;
+            byte[]             bArr = null, bKey = null, bIV = null;
             AccountInfo        ai = null;
 
             // The index must be in 0..9999. The file must be at least 24727 + (index + 1) * 501504
@@ -310,22 +310,22 @@ namespace ForceManagerAccount
             }
             try
             {
-                key0b = new byte[16];
-                // Each slot starts with a 16-byte per-record key, immediately followed by the
+                bIV = new byte[16];
+                // Each slot starts with a 16-byte per-record initialisation vector, immediately followed by the
                 // encrypted record. For index 2 the slot begins at 24727 + 2 * 501504 = 1027735.
                 fstrm.Seek(24727 + i32AccntIndex * 501504, 
                            SeekOrigin.Begin);
-                fstrm.Read(key0b, 0, key0b.Length);
-                // A slot whose 16-byte key is cleared is treated as holding no record, so the
+                fstrm.Read(bIV, 0, bIV.Length);
+                // A slot whose 16-byte vector is cleared is treated as holding no record, so the
                 // method returns null without reading further.
-                if (false == key0b.IsCleared(0, key0b.Length))
+                if (false == bIV.IsCleared(0, bIV.Length))
                 {
                     bArr = new byte[i32RecordSize];
-                    // This read relies on the stream position left by the key read just above, so
+                    // This read relies on the stream position left by the vector read just above, so
                     // the two reads must stay in this order.
                     fstrm.Read(bArr, 0, bArr.Length);
-                    key0a = usr.GetEncryptionKey();
-                    ForceManagerData.AESCrypt(bArr, 0 , bArr.Length, key0a, key0b, 16, false);
+                    bKey = usr.GetEncryptionKey();
+                    ForceManagerData.AESCrypt(bArr, 0 , bArr.Length, bKey, bIV, 16, false);
                     ai = new AccountInfo();
                     // The result of FromByteArray is not checked. bArr is exactly i32RecordSize
                     // bytes long, so the size test inside it passes.
@@ -341,8 +341,8 @@ namespace ForceManagerAccount
             finally
             {
                 bArr = null;
-                key0a = null;
-                key0b = null;
+                bKey = null;
+                bIV = null;
             }
             return ai;
         }
@@ -382,7 +382,7 @@ namespace ForceManagerAccount
                                    User         usr,
                                    FileStream   fstrm)
         {
-            byte[]             bArr = null, key0a = null, key0b = null;
+            byte[]             bArr = null, bKey = null, bIV = null;
 
             // A record that still has i32Index -1 is rejected, so the caller must assign a slot
             // index in 0..9999 before writing.
@@ -399,18 +399,18 @@ namespace ForceManagerAccount
                 {
                     return false;
                 }
-                key0b = new byte[16];
-                // A fresh non-zero key is drawn on every write, so rewriting the same record
-                // changes both the stored key and the ciphertext.
-                ForceManagerDataExtension.FillRandomNonZero(key0b);
+                bIV = new byte[16];
+                // A fresh non-zero vector is drawn on every write, so rewriting the same record
+                // changes both the stored vector and the ciphertext.
+                ForceManagerDataExtension.FillRandomNonZero(bIV);
                 fstrm.Seek(24727 + accntinfo.i32Index * 
                            501504, SeekOrigin.Begin);
-                // The key is written first and the record after it, so the record lands right
-                // after its 16-byte key at the stream position the key write leaves.
-                fstrm.Write(key0b, 0, key0b.Length);
-                key0a = usr.GetEncryptionKey();
+                // The vector is written first and the record after it, so the record lands right
+                // after its 16-byte vector at the stream position the vector write leaves.
+                fstrm.Write(bIV, 0, bIV.Length);
+                bKey = usr.GetEncryptionKey();
                 bArr = accntinfo.ToByteArray();
-                ForceManagerData.AESCrypt(bArr, 0 , bArr.Length, key0a, key0b, 16, true);
+                ForceManagerData.AESCrypt(bArr, 0 , bArr.Length, bKey, bIV, 16, true);
                 fstrm.Write(bArr, 0, bArr.Length);
                 // The header checksum is refreshed after each record write so that IsFileValid
                 // accepts the file on the next read or write.
@@ -423,8 +423,8 @@ namespace ForceManagerAccount
             finally
             {
                 bArr = null;
-                key0a = null;
-                key0b = null;
+                bKey = null;
+                bIV = null;
             }
             return true;
         }

@@ -32,22 +32,22 @@ namespace ForceCom
             {
                 // COMM
                 case ChannelType.COMM:
-                    channel = (Channel)new Communication(strSettings, strInit);
+                    channel = new Communication(strSettings, strInit);
                     break;
 
                 // MODEM
                 case ChannelType.MODEM:
-                    channel = (Channel)new Modem(strSettings, strInit);
+                    channel = new Modem(strSettings, strInit);
                     break;
 
                 // NET
                 case ChannelType.NET:
-                    channel = (Channel)new Network(strSettings, strInit);
+                    channel = new Network(strSettings, strInit);
                     break;
 
                 // CLOUD
                 case ChannelType.CLOUD:
-                    channel = (Channel)new Cloud(strSettings, strInit);
+                    channel = new Cloud(strSettings, strInit);
                     break;
 
                 // Others
