@@ -247,7 +247,7 @@ namespace ForceManager
 
             ModemInit = "&K0S10=255B1+MS=B103,0,300,300,300,300";
 
-            NetworkAnswerPort = 10020;
+            NetworkAnswerPort = LocalSettings.DefaultNetworkAnswerPort;
         }
 
         /// <summary>
@@ -316,7 +316,7 @@ namespace ForceManager
             // A stored 0 means default, so a port of 0 always loads as 10020.
             if (0 == lclsttngs.NetworkAnswerPort)
             {
-                NetworkAnswerPort = 10020;
+                NetworkAnswerPort = LocalSettings.DefaultNetworkAnswerPort;
             }
             else
             {

@@ -252,7 +252,7 @@ namespace ForceManager
                 strMessage = string.Format("{0}: {1}", (Application.Current as App).FindStringResource(strGrdConnectField), strRemoteAddress);
                 // Connect mode 0 (ORIGIN) when a Connect button was chosen (PSTN dials, cloud and
                 // local connect) and 1 (ANSWER) for Wait Connect (PSTN, network).
-                bConnectMode = (byte)(blDial ? 0 : 1);
+                bConnectMode = (byte)(blDial ? ForceCom.ConnectMode.ORIGIN : ForceCom.ConnectMode.ANSWER);
 
                 #region // Thread
                 thread = new System.Threading.Thread(() =>
