@@ -353,7 +353,7 @@ namespace ForceCom
 				while (0 != ((long)rcv_auth.ui32PartitionMap & (1L << nParameterGroup))) { nParameterGroup++; }
 
 				// 파티션 계정번호는 16 개 이상 구할수 없으므로 최대 값으로 제한
-				nParameterGroup = (PartNumder < nParameterGroup) ? PartNumder : nParameterGroup;
+				nParameterGroup = (PartitionMax < nParameterGroup) ? PartitionMax : nParameterGroup;
 
 				nPartition = 0;
 
@@ -1145,12 +1145,12 @@ namespace ForceCom
 
 		private byte bApplicationType		= 5;
 
-		const int PartNumder = 16;
+		const int PartitionMax = 16;
 
 		/// <summary>
 		/// Slot n holds the account of partition n + 1.
 		/// </summary>
-		public uint[] dwPartAccnt = new uint[PartNumder];
+		public uint[] dwPartAccnt = new uint[PartitionMax];
 						
 		private ForceParameter.ParamInfoList PrmInfLst = null;
 		public ForceCom.AutoConfigSend Send = null;

@@ -383,7 +383,7 @@ namespace ForceCom
         /// <returns>boolean</returns>
         public Boolean ConnectChannel(String strTarget, String strSpaceSeparatedCodes, Byte bMode, Byte bAppType, String strCompletionEventName, CompletionRoutine CompletionCallBack)
         {
-            Int64 i64WaitTimeoutTick = 0;
+            Int64 i64ConnectTimeoutTick = 0;
             if (!SetAuthenticationCodes(MONITOR_PASSWORD, strSpaceSeparatedCodes) ||
                 !Enum.IsDefined(typeof(ConnectMode), bMode) ||
                 !Enum.IsDefined(typeof(ApplicationType), bAppType) ||
@@ -415,12 +415,12 @@ namespace ForceCom
             {
                 case ConnectMode.ORIGIN:
                     SetWaitResult(WaitResult.ChnnlStateChanged, ChannelState.BeginConnect);
-                    i64WaitTimeoutTick = Channel.STATE_TIMEOUT_TICK;
+                    i64ConnectTimeoutTick = Channel.STATE_TIMEOUT_TICK;
                     break;
                 case ConnectMode.ANSWER:
                 case ConnectMode.LOOPBACK:
                     SetWaitResult(WaitResult.ChnnlStateChanged, ChannelState.WaitConnect);
-                    i64WaitTimeoutTick = Channel.STATE_TIMEOUT_TICK * 3;
+                    i64ConnectTimeoutTick = Channel.STATE_TIMEOUT_TICK * 3;
                     break;
             }
             SetLastResult(LastResult.Pending);
@@ -428,7 +428,7 @@ namespace ForceCom
             {
                 return false;
             }
-            if (!WaitChannelState(i64WaitTimeoutTick, ChannelState.Session, ChannelState.Supervision))
+            if (!WaitChannelState(i64ConnectTimeoutTick, ChannelState.Session, ChannelState.Supervision))
             {
                 SetWaitResultAsync(WaitResult.ChnnlStateChanged, ChannelState.Disconnect);
                 return false;

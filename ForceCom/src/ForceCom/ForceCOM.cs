@@ -98,7 +98,7 @@ namespace ForceCom
         /// Header sent with every relay request. The OS type is always the ForceManager value, and
         /// the app version is read from this assembly.
         /// </summary>
-        public class JsonWraperHeader
+        public class JsonWrapperHeader
         {
             public string webUserId;
             public string oSType = ((Int32)OSIdentifier.ForceManager).ToString("D");
@@ -108,9 +108,9 @@ namespace ForceCom
             public string sessionToken;
         };
 
-        public class JsonWraper
+        public class JsonWrapper
         {
-            public JsonWraperHeader header = new JsonWraperHeader();
+            public JsonWrapperHeader header = new JsonWrapperHeader();
             public object data;
         };
 
@@ -123,14 +123,14 @@ namespace ForceCom
             ForceManager = 4
         }
 
-        Boolean blIsService;
-        JsonWraper jsnwrpr;
+        Boolean blIsTempPair;
+        JsonWrapper jsnwrpr;
         WebClient wbclnt;
         Thread thrd;
         String PairCode = String.Empty;
         
         #region buffered read data fields
-        Byte[] bReaded;
+        Byte[] bPendingReply;
         Byte[] bRead;
         Int32 i32ReadOffset;
         Int32 i32ReadCount;
@@ -151,7 +151,7 @@ namespace ForceCom
 
             try
             {
-                jsnwrpr = new JsonWraper();
+                jsnwrpr = new JsonWrapper();
                 jsnwrpr.header.webUserId = strSettings;
 
                 if (strInit.StartsWith("Code:")) PairCode = strInit.Substring("Code:".Length);
@@ -214,7 +214,7 @@ namespace ForceCom
                         jsnwrpr.data = PairCode;
                         jbjObj = JObject.Parse(SendQuery(strPairServiceSuffix));
                         jsnwrpr.header.pairEntityId = jbjObj.GetValue("pairId", StringComparison.OrdinalIgnoreCase).Value<String>();
-                        blIsService = jbjObj.GetValue("isTemp", StringComparison.OrdinalIgnoreCase).Value<Boolean>();
+                        blIsTempPair = jbjObj.GetValue("isTemp", StringComparison.OrdinalIgnoreCase).Value<Boolean>();
                         PairCode = string.Empty;
                     }
 
@@ -276,7 +276,7 @@ namespace ForceCom
             ReadCallback = callback;
             oReadState = state;
 
-            if (null == bReaded) return new DummyAsyncResult();
+            if (null == bPendingReply) return new DummyAsyncResult();
             return AsyncInvoke(ReadCallback, oReadState);
         }
 
@@ -291,21 +291,21 @@ namespace ForceCom
 
             // When the count equals or exceeds what is buffered, everything is copied and the
             // buffer is set to null, so the next BeginRead waits again.
-            if (i32ReadCount < bReaded.Length)
+            if (i32ReadCount < bPendingReply.Length)
             {
                 Array.Clear(bRead, i32ReadOffset, i32ReadCount);
-                Buffer.BlockCopy(bReaded, 0, bRead, i32ReadOffset, i32ReadCount);
-                i32readsize = bReaded.Length - i32ReadCount;
-                Array.Copy(bReaded, i32ReadCount, bReaded, 0, i32readsize);
-                Array.Resize(ref bReaded, i32readsize);
+                Buffer.BlockCopy(bPendingReply, 0, bRead, i32ReadOffset, i32ReadCount);
+                i32readsize = bPendingReply.Length - i32ReadCount;
+                Array.Copy(bPendingReply, i32ReadCount, bPendingReply, 0, i32readsize);
+                Array.Resize(ref bPendingReply, i32readsize);
                 i32readsize = i32ReadCount;
             }
             else
             {
-                i32readsize = bReaded.Length;
+                i32readsize = bPendingReply.Length;
                 Array.Clear(bRead, i32ReadOffset, i32readsize);
-                Buffer.BlockCopy(bReaded, 0, bRead, i32ReadOffset, i32readsize);
-                bReaded = null;
+                Buffer.BlockCopy(bPendingReply, 0, bRead, i32ReadOffset, i32readsize);
+                bPendingReply = null;
             }
 
             return i32readsize;
@@ -333,7 +333,7 @@ namespace ForceCom
                 {
                     jbjObj = JObject.Parse(SendQuery(strRawServiceSuffix));
                     // The relay sends the panel's reply as Base64 in the "reply" field.
-                    bReaded = Convert.FromBase64String(jbjObj.GetValue("reply", StringComparison.OrdinalIgnoreCase).Value<String>());
+                    bPendingReply = Convert.FromBase64String(jbjObj.GetValue("reply", StringComparison.OrdinalIgnoreCase).Value<String>());
 
                     AsyncInvoke(ReadCallback, oReadState);
                 }
@@ -470,7 +470,7 @@ namespace ForceCom
                 jsnwrpr.data = PairCode;
                 jbjObj = JObject.Parse(SendQuery(strPairServiceSuffix));
                 jsnwrpr.header.pairEntityId = jbjObj.GetValue("pairId", StringComparison.OrdinalIgnoreCase).Value<String>();
-                blIsService = jbjObj.GetValue("isTemp", StringComparison.OrdinalIgnoreCase).Value<Boolean>();
+                blIsTempPair = jbjObj.GetValue("isTemp", StringComparison.OrdinalIgnoreCase).Value<Boolean>();
                 PairCode = string.Empty;
                 SetLastResult(LastResult.Success);
             }

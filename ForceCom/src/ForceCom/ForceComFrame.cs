@@ -181,7 +181,7 @@ namespace ForceCom {
             Int32 iCount = 0;
             ushort wFrameLength = 0;
             ushort wTempIndex = 0;
-            ushort wTempTimeStampIndex = 0;
+            ushort wCRCStartIndex = 0;
 
             ushort wLength = 0;
             ushort wCRC = 0;
@@ -206,7 +206,7 @@ namespace ForceCom {
             }
 
             bFrame[wFrameLength] = 0x22;
-            wTempTimeStampIndex = wFrameLength;
+            wCRCStartIndex = wFrameLength;
             wFrameLength++;
 
             //encryption-mode
@@ -354,8 +354,8 @@ namespace ForceCom {
                 return 0;
             }
 
-            wLength = (ushort)(wFrameLength - wTempTimeStampIndex);
-            wCRC = ForceComData.CalcLCPCRC(bFrame, wTempTimeStampIndex, wLength);
+            wLength = (ushort)(wFrameLength - wCRCStartIndex);
+            wCRC = ForceComData.CalcLCPCRC(bFrame, wCRCStartIndex, wLength);
             Buffer.BlockCopy(wCRC.ToASCII("X4"), 0, bFrame, 1, 4);
             Buffer.BlockCopy(wLength.ToASCII("X4"), 0, bFrame, 5, 4);
 
