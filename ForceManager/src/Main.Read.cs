@@ -60,7 +60,7 @@ namespace ForceManager
 			if (( null == AccntForceManager ) || ( null == AccntForceManagerDataView ))
 			{
 				str = "InternalError";
-				goto VOID_2;
+				goto Exit;
 			}
 
 			AccntInfView.Get( ref AccntForceManager.AccntInfo );
@@ -70,7 +70,7 @@ namespace ForceManager
 			if ( 0 != ui32Chnnl )
 			{
 				str = "AlreadyAuthenticated";
-				goto VOID_2;
+				goto Exit;
 			}
 
 			blInProgress = true;
@@ -89,7 +89,7 @@ namespace ForceManager
 					str = "FailedCreateChannel";
 				}
 
-				goto VOID_2;
+				goto Exit;
 			}
 
 			if ( (byte)ForceCom.ChannelType.MODEM == bChannelType )
@@ -121,7 +121,7 @@ namespace ForceManager
 					}
 				}
 
-				goto VOID_2;
+				goto Exit;
 			}
 
 			ui16ForceComBufferSize = ForceCom.ForceComManager.GetBufferSize( ui32Chnnl );
@@ -142,14 +142,14 @@ namespace ForceManager
 					str = GetLastResultText();
 				}
 
-				goto VOID_2;
+				goto Exit;
 			}
 
 			athntinf = ForceParameter.AuthenticationInfo.FromRecord( pr, 0, (int)(ui32Ln), AccntForceManager.PrmInfLst );
 			if ( null == athntinf )
 			{
 				str = "InvalidRecord";
-				goto VOID_2;
+				goto Exit;
 			}
 
 			ntf = new ForceParameter.FirmwareVersion( ForceParameter.VersionLine.FirmwareVersion( athntinf.strSystemVersion ) );
@@ -178,14 +178,14 @@ namespace ForceManager
 					str = GetLastResultText();
 				}
 
-				goto VOID_2;
+				goto Exit;
 			}
 
 			bl = ForceParameter.ParameterRangeAccess.FromRecord( pr, 0, (int)(ui32Ln), AccntForceManager.PrmInfLst );
 			if ( false == bl )
 			{
 				str = "InvalidRecord";
-				goto VOID_2;
+				goto Exit;
 			}
 
 			if ( 0 <= ntf.CompareTo( "1.1.0" ) )
@@ -206,14 +206,14 @@ namespace ForceManager
 						str = GetLastResultText();
 					}
 
-					goto VOID_2;
+					goto Exit;
 				}
 
 				bl = ForceParameter.ParameterBitAccess.FromRecord( pr, 0, (int)(ui32Ln), AccntForceManager.PrmInfLst);
 				if ( false == bl )
 				{
 					str = "InvalidRecord";
-					goto VOID_2;
+					goto Exit;
 				}
 			}
 
@@ -298,7 +298,7 @@ namespace ForceManager
 						} ) );
 			}
 
-VOID_2:
+Exit:
 
 			pr = null;
 
@@ -349,7 +349,7 @@ VOID_2:
 			if (( null == AccntForceManager ) || ( null == AccntForceManagerDataView ) || ( 0 == ui32Chnnl ))
 			{
 				str = "InternalError";
-				goto VOID_2;
+				goto Exit;
 			}
             ntf = new ForceParameter.FirmwareVersion(ForceParameter.VersionLine.FirmwareVersion(athntinf.strSystemVersion));
 
@@ -388,7 +388,7 @@ VOID_2:
 				{
 					blCancelOperation = false;
 
-					goto VOID_2;
+					goto Exit;
 				}
 
 				pr2 = AccntForceManager.PrmInfLst.ForceComRequestRange( athntinf, ref ind, ref n, ln, ( 4 * ( ui16ForceComBufferSize - 94 ) ) / 5 );
@@ -400,7 +400,7 @@ VOID_2:
 					}
 
 					str = "InternalError";
-					goto VOID_2;
+					goto Exit;
 				}
 
 				Buffer.BlockCopy( pr2, 0, pr1, 0, pr2.Length );
@@ -424,7 +424,7 @@ VOID_2:
 						str = GetLastResultText();
 					}
 
-					goto VOID_2;
+					goto Exit;
 				}
 				if ( 0 == ui32Ln1 )
 				{
@@ -432,7 +432,7 @@ VOID_2:
 					pr1 = null;
 
 					str = "InternalError";
-					goto VOID_2;
+					goto Exit;
 				}
 
                 Buffer.BlockCopy(pr1, 0, pr, o, (int)ui32Ln1);
@@ -462,7 +462,7 @@ VOID_2:
 				pr1 = null;
 
 				str = "InternalError";
-				goto VOID_2;
+				goto Exit;
 			}
 
 			AccntForceManager.ParamList = lstaccntparm;
@@ -474,7 +474,7 @@ VOID_2:
 
 			blAccntForceManagerChanged = true;
 
-        VOID_2:
+        Exit:
 
 			pr = null;
 			pr1 = null;
@@ -556,7 +556,7 @@ VOID_2:
 			if (( null == AccntForceManager ) || ( null == AccntForceManagerDataView ) || ( 0 == ui32Chnnl ))
 			{
 				str = "InternalError";
-				goto VOID_2;
+				goto Exit;
 			}
 
 			chrst = ForceParameter.VersionLine.CodePage( AccntForceManager.AccntInfo.strVersionLine );
@@ -593,7 +593,7 @@ VOID_2:
                                 pr = null;
                                 pr1 = null;
                                 str = "InternalError";
-                                goto VOID_2;
+                                goto Exit;
                             }
                             o = AccntForceManager.PrmInfLst.ForceComRequest(pr, o, athntinf, rw.CellMetadataList[ind3].Identifier, rw.CellMetadataList[ind3].Order);
                             CellValueToAccountParam(rw.CellMetadataList[ind3], string.Empty, chrst, AccntForceManager);
@@ -625,7 +625,7 @@ VOID_2:
                                     pr = null;
                                     pr1 = null;
                                     str = "InternalError";
-                                    goto VOID_2;
+                                    goto Exit;
                                 }
                                 o = AccntForceManager.PrmInfLst.ForceComRequest(pr, o, athntinf, rw.CellMetadataList[ind3].Identifier, rw.CellMetadataList[ind3].Order);
                                 CellValueToAccountParam(rw.CellMetadataList[ind3], string.Empty, chrst, AccntForceManager);
@@ -641,7 +641,7 @@ VOID_2:
 				pr1 = null;
 
 				str = "NoParametersSelected";
-				goto VOID_2;
+				goto Exit;
 			}
 
 
@@ -684,7 +684,7 @@ VOID_2:
 						str = GetLastResultText();
 					}
 
-					goto VOID_2;
+					goto Exit;
 				}
                 if (ui32Ln1 + ui32Ln > pr1.Length)
 				{
@@ -693,7 +693,7 @@ VOID_2:
 					pr2 = null;
 
 					str = "InternalError";
-					goto VOID_2;
+					goto Exit;
 				}
 				
 				Buffer.BlockCopy(pr2, 0, pr1, (int)ui32Ln1, (int)ui32Ln);
@@ -711,7 +711,7 @@ VOID_2:
 
 			blAccntForceManagerChanged = true;
 
-        VOID_2:
+        Exit:
 
 			pr = null;
 			pr1 = null;
@@ -887,7 +887,7 @@ VOID_2:
 							str = GetLastResultText();
 						}
 
-						goto VOID_2;
+						goto Exit;
 					}
 
 					blRestore = true;
@@ -937,13 +937,13 @@ VOID_2:
 						str = GetLastResultText();
 					}
 
-					goto VOID_2;
+					goto Exit;
 				}
 
 				if ( ui32Ln > (uint)pr.Length )
 				{
 					str = "InvalidRecord";
-					goto VOID_2;
+					goto Exit;
 				}
 
 				metadata = new CellMetadata();
@@ -955,7 +955,7 @@ VOID_2:
 					if (( ui32Ln1 + 3 ) > ui32Ln )
 					{
 						str = "InvalidRecord";
-						goto VOID_2;
+						goto Exit;
 					}
 
 					ui16Id = BitConverter.ToUInt16( pr, (int)ui32Ln1 );
@@ -965,13 +965,13 @@ VOID_2:
 					if ( chnghead != prmnf.Identifier )
 					{
 						str = "InvalidRecord";
-						goto VOID_2;
+						goto Exit;
 					}
 
 					if (( 0x8000 == ( ui16Id & 0x8000 ) ) && (( ui32Ln1 + 4 ) > ui32Ln ))
 					{
 						str = "InvalidRecord";
-						goto VOID_2;
+						goto Exit;
 					}
 
 					//Reserved record
@@ -997,7 +997,7 @@ VOID_2:
 						if (( ui32Ln1 > ui32Ln ) || (( o + prmnf.Length ) > pr.Length ))
 						{
 							str = "InvalidRecord";
-							goto VOID_2;
+							goto Exit;
 						}
 
 						if (( ForceParameter.ParameterType.BitField != prmnf.Type ) && ( ForceParameter.ParameterType.BitArray != prmnf.Type ))
@@ -1072,14 +1072,14 @@ VOID_2:
 								str = GetLastResultText();
 							}
 
-							goto VOID_2;
+							goto Exit;
 						}
 					}
 				}
 				str = string.Empty;
 			}
 
-        VOID_2:
+        Exit:
 
 			pr = null;
 
@@ -1234,7 +1234,7 @@ VOID_2:
 
 					if (( 0 == pr[ui32Ln1 + 2] ) || ( 254 == pr[ui32Ln1 + 2] ) || ( 255 == pr[ui32Ln1 + 2] ) || ( 0 == pr[ui32Ln1 + 3]))
                     {
-                        goto Aboard;
+                        goto LogEnd;
                     }
 
 					if (( ui32Ln1 + 4 + pr[ui32Ln1 + 2] ) > ui32Ln )
@@ -1255,7 +1255,7 @@ VOID_2:
 
 					if ( 1024 == AccntForceManager.LogList.Count )
 					{
-                        goto Aboard;
+                        goto LogEnd;
 					}
 
 					ui32Ln1 += (uint)( 4 + pr[ui32Ln1 + 2] );
@@ -1269,7 +1269,7 @@ VOID_2:
 				n = ( 250 > ( n + inc ) ) ? (byte)( n + inc ) : (byte)( 250 );
 			}
 
-Aboard:
+LogEnd:
 
             DataToView(AccntForceManager, AccntForceManagerDataView);
             RefreshDataView();

@@ -534,7 +534,7 @@ namespace ForceManager
         private void ParamDataGrid_SelectedCellsChanged(object sender, System.Windows.Controls.SelectedCellsChangedEventArgs e)
         {
             int             i32Index            = 0;
-            int             i32CellInformation  = 0;
+            int             i32TblIndex         = 0;
             PageView        pv                  = null;
             DataGrid        dtgrd               = null;
 
@@ -546,9 +546,9 @@ namespace ForceManager
             for (i32Index = 0; i32Index < AccntForceManagerDataView.PageViewList.Count; i32Index++)
             {
                 pv                              = AccntForceManagerDataView.PageViewList[i32Index];
-                for (i32CellInformation = 0; i32CellInformation < pv.TableViewList.Count; i32CellInformation++)
+                for (i32TblIndex = 0; i32TblIndex < pv.TableViewList.Count; i32TblIndex++)
                 {
-                    dtgrd                           = pv.TableViewList[i32CellInformation].dtgrd;
+                    dtgrd                           = pv.TableViewList[i32TblIndex].dtgrd;
                     if (null != dtgrd && null != dtgrd.SelectedCells && 0 < dtgrd.SelectedCells.Count)
                     {
                         tgglMark.IsChecked              = true;
