@@ -405,7 +405,7 @@ namespace ForceManager
             // Each on-board row uses its own identifier from several ranges: 340..344 for type,
             // 345..349 for polarity, 350..354 for partition flags and 382..386 for name. The rows
             // are not in identifier order: Relay takes 342/347/352/384 and Alarm takes
-            // 343/348/354/385.
+            // 343/348/353/385.
             cmTemp.Identifier = 340;
             cmTemp.Order = 1;
             cmTemp.DefaultValue = "1"; // ExternalSiren
@@ -525,7 +525,7 @@ namespace ForceManager
                 cmTemp = rvwTemp.CellMetadataList[element];
                 cmTemp.Type = CellViewType.Flag;
                 cmTemp.IsReadOnly = false;
-                cmTemp.Identifier = 354;
+                cmTemp.Identifier = 353;
                 cmTemp.Order = 1;
                 cmTemp.BitNumber = (byte)i;
                 cmTemp.DefaultValue = "True";
@@ -572,7 +572,7 @@ namespace ForceManager
                 cmTemp = rvwTemp.CellMetadataList[element];
                 cmTemp.Type = CellViewType.Flag;
                 cmTemp.IsReadOnly = false;
-                cmTemp.Identifier = 353;
+                cmTemp.Identifier = 354;
                 cmTemp.Order = 1;
                 cmTemp.BitNumber = (byte)i;
                 cmTemp.DefaultValue = "True";

@@ -281,8 +281,10 @@ namespace ForceCom.Tests
             return Enumerable.Range(0, pi.Length).Select(i => (byte)(pi.Identifier + bOrder + i)).ToArray();
         }
 
-        [Fact]
-        public void AutoConfigReadsThePanelsAccounts()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)] // the host hands the panel's replies on in pieces, the next while the last is still read
+        public void AutoConfigReadsThePanelsAccounts(bool blInPieces)
         {
             int i32Port;
             ParamInfoList prminflst = AnswerAuthentication();
@@ -300,7 +302,7 @@ namespace ForceCom.Tests
             using (LoopbackPanel panel = LoopbackPanel.Net("1234", out i32Port, (byte)ApplicationType.CMS))
             {
                 uint dwId = 0;
-                using (PanelLink link = new PanelLink(i32Port, bData => ForceComManager.ReceiveAutoConfig(dwId, bData, (uint)bData.Length)))
+                using (PanelLink link = new PanelLink(i32Port, bData => ForceComManager.ReceiveAutoConfig(dwId, bData, (uint)bData.Length), blInPieces))
                 {
                     dwId = ForceComManager.CreateAutoConfig((id, bData, dwSize) => link.Send(bData, dwSize));
                     Assert.NotEqual(0u, dwId);

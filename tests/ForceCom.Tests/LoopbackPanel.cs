@@ -131,13 +131,14 @@ namespace ForceCom.Tests
 
     /// <summary>
     /// Plays the host between a library object that talks through a send delegate (AutoConfig, Control) and a NET panel:
-    /// Send writes to the panel, every chunk the panel answers goes to receive.
+    /// Send writes to the panel, every chunk the panel answers goes to receive (in two pieces, its first byte alone, with
+    /// blInPieces).
     /// </summary>
     internal sealed class PanelLink : IDisposable
     {
         private readonly TcpClient tcp = new TcpClient();
 
-        public PanelLink(int i32Port, Action<byte[]> receive)
+        public PanelLink(int i32Port, Action<byte[]> receive, bool blInPieces = false)
         {
             tcp.Connect(IPAddress.Loopback, i32Port);
             NetworkStream strm = tcp.GetStream();
@@ -149,7 +150,11 @@ namespace ForceCom.Tests
                 {
                     while (0 < (i32Read = strm.Read(bBuffer, 0, bBuffer.Length)))
                     {
-                        receive(bBuffer.Take(i32Read).ToArray());
+                        if (blInPieces && 1 < i32Read)
+                        {
+                            receive(bBuffer.Take(1).ToArray());
+                        }
+                        receive(bBuffer.Take(i32Read).Skip(blInPieces && 1 < i32Read ? 1 : 0).ToArray());
                     }
                 }
                 catch (Exception)

@@ -47,6 +47,11 @@ namespace ForceCom
         private bool bReadDelivered = false;
 
         /// <summary>
+        /// Bytes pushed in by Read that no pending read has taken yet
+        /// </summary>
+        private byte[] bPendingInput = new byte[0];
+
+        /// <summary>
         /// The external port object
         /// </summary>
         private ExternalPort eport = null;
@@ -99,14 +104,23 @@ namespace ForceCom
         {
             lock (oReadLock)
             {
+                // Bytes that come while no read is pending, or beyond its count, wait for the next
+                // read.
+                int i32Pending = bPendingInput.Length;
+                Array.Resize(ref bPendingInput, i32Pending + bData.Length);
+                Buffer.BlockCopy(bData, 0, bPendingInput, i32Pending, bData.Length);
+
                 // Check
-                if ((adtpRead == null) || bReadDelivered)
+                if ((adtpRead == null) || bReadDelivered || (0 == bPendingInput.Length))
                     return;
 
                 // Get the data
-                adtpRead.i32Count = Math.Min(bData.Length, adtpRead.i32Count);
-                // Copies at most the requested count of the incoming array at the stored offset.
-                Buffer.BlockCopy(bData, 0, adtpRead.bBuffer, adtpRead.i32Offset, adtpRead.i32Count);
+                adtpRead.i32Count = Math.Min(bPendingInput.Length, adtpRead.i32Count);
+                // Copies at most the requested count of the waiting bytes at the stored offset.
+                Buffer.BlockCopy(bPendingInput, 0, adtpRead.bBuffer, adtpRead.i32Offset, adtpRead.i32Count);
+                byte[] bRest = new byte[bPendingInput.Length - adtpRead.i32Count];
+                Buffer.BlockCopy(bPendingInput, adtpRead.i32Count, bRest, 0, bRest.Length);
+                bPendingInput = bRest;
                 bReadDelivered = true;
 
                 // Call it back
@@ -184,8 +198,11 @@ namespace ForceCom
                 bReadDelivered = false;
             }
 
-            // Null result means no IAsyncResult is tracked; completion comes later when Read
-            // invokes the stored callback.
+            // Bytes that came while no read was pending go to this one now.
+            Read(new byte[0]);
+
+            // Null result means no IAsyncResult is tracked; completion comes when bytes are
+            // waiting or later when Read delivers them and invokes the stored callback.
             return (null); // Implies Synchronous read. Variables used: adtpRead.
         }
 
@@ -198,7 +215,7 @@ namespace ForceCom
             int i32RtnVal = 0;
 
             // Count was set by Read to the bytes delivered, e.g. a 12 byte chunk gives 12;
-            // clearing adtpRead afterwards makes a later Read a no-op until the next BeginRead.
+            // after adtpRead is cleared, a later Read keeps its bytes for the next BeginRead.
             lock (oReadLock)
             {
                 if (adtpRead == null)
